@@ -174,7 +174,7 @@ namespace ElbeLor.Pelnoro.Core
 
             InitAnswerIndexs();
 
-            if (GameLogic.Instance.Type == GameLogic.GameType.NormalLevel)
+            if (GameLogic.Instance.Type == GameLogic.GameType.Normal)
             {
                 if (UserData.Instance.GetService().HasSavedProgress && UserData.Instance.GetService().ProgressLevel == UserData.Instance.GetService().CurrentLevel && CheckProgress())
                 {
@@ -792,7 +792,7 @@ namespace ElbeLor.Pelnoro.Core
         /// </summary>
         public void SaveHints()
         {
-            if (GameLogic.Instance.Type == GameLogic.GameType.NormalLevel)
+            if (GameLogic.Instance.Type == GameLogic.GameType.Normal)
             {
                 for (int i = 0; i < cellRow; i++)
                 {
@@ -830,7 +830,7 @@ namespace ElbeLor.Pelnoro.Core
         /// </summary>
         public void SaveFills()
         {
-            if (GameLogic.Instance.Type == GameLogic.GameType.NormalLevel)
+            if (GameLogic.Instance.Type == GameLogic.GameType.Normal)
             {
                 for (int i = 0; i < cellRow; i++)
                 {
@@ -866,7 +866,7 @@ namespace ElbeLor.Pelnoro.Core
         /// </summary>
         public void SaveHintCount()
         {
-            if (GameLogic.Instance.Type == GameLogic.GameType.NormalLevel)
+            if (GameLogic.Instance.Type == GameLogic.GameType.Normal)
             {
                 UserData.Instance.GetService().HintCount = new Dictionary<string, int>(hintCount);
                 UserData.Instance.GetService().HasSavedProgress = true;
@@ -884,7 +884,7 @@ namespace ElbeLor.Pelnoro.Core
         /// </summary>
         public void SaveFillWord(string word)
         {
-            if (GameLogic.Instance.Type == GameLogic.GameType.NormalLevel)
+            if (GameLogic.Instance.Type == GameLogic.GameType.Normal)
             {
                 UserData.Instance.GetService().FilledWords.Add(word);
                 Debug.Log("SaveFillWord " + word + " now is " + UserData.Instance.GetService().FilledWords.Count);
@@ -901,7 +901,7 @@ namespace ElbeLor.Pelnoro.Core
 
         public void SaveFoundExtraWords(string word)
         {
-            if (GameLogic.Instance.Type == GameLogic.GameType.NormalLevel)
+            if (GameLogic.Instance.Type == GameLogic.GameType.Normal)
             {
                 UserData.Instance.GetService().FoundExtraWords.Add(word);
                 UserData.Instance.GetService().HasSavedProgress = true;
@@ -1523,7 +1523,7 @@ namespace ElbeLor.Pelnoro.Core
 
             if (hintCount.Count > 0)
             {
-                if (GameLogic.Instance.Type == GameLogic.GameType.NormalLevel)
+                if (GameLogic.Instance.Type == GameLogic.GameType.Normal)
                 {
                     // Normal mode hints the word with the lowest offset. On a tie, the word met
                     // first in the dictionary's order is picked.

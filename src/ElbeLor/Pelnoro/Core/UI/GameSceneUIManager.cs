@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System;
+using static GameLogic;
 
 namespace ElbeLor.Pelnoro.Core.UI
 {

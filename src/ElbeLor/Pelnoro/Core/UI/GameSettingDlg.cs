@@ -167,7 +167,7 @@ namespace ElbeLor.Pelnoro.Core.UI
         private void OnEnable()
         {
 
-            if(GameLogic.Instance.Type == GameLogic.GameMode.NormalMode)
+            if(GameLogic.Instance.Type == GameLogic.GameType.Normal)
             {
                 chapterBtn.SetActive(true);
                 dailyBtn.SetActive(false);

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using ElbeLor.Pelnoro.Core;
+using ElbeLor.Pelnoro.Core.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// What the editor's scene and prefab files would hold, cut down to what the game looks for: each
+/// scene's root objects in build order, and the prefab table behind Resources.Load. A prefab named
+/// like a game class carries that class; the table below adds what else the game expects inside.
+/// </summary>
+public static class Scenes
+{
+    public static void Register()
+    {
+        Engine.Scenes.Add(new KeyValuePair<string, Action>("LogoScene", BuildLogoScene));
+        Engine.Scenes.Add(new KeyValuePair<string, Action>("MainScene", BuildMainScene));
+        Engine.Scenes.Add(new KeyValuePair<string, Action>("GameScene", BuildGameScene));
+        Engine.Scenes.Add(new KeyValuePair<string, Action>("ChapterScene", () => NewCamera()));
+        Engine.Scenes.Add(new KeyValuePair<string, Action>("DailyScene", () => NewCamera()));
+        Engine.PrefabResolver = Prefab;
+    }
+
+    private static void NewCamera()
+    {
+        var go = new GameObject("Main Camera") { tag = "MainCamera" };
+        go.AddComponent<Camera>();
+        go.transform.position = new Vector3(0, 0, -10);
+    }
+
+    private static void BuildLogoScene()
+    {
+        NewCamera();
+        new GameObject("LoadingImg").AddComponent<Image>();
+        var myGame = new GameObject("MyGame");
+        UnityEngine.Object.DontDestroyOnLoad(myGame);
+        Child(myGame, "UI");
+        myGame.AddComponent<Functions>();
+        myGame.AddComponent<UIManager>();
+        myGame.AddComponent<GameLogic>();
+        myGame.AddComponent<Analysis>();
+        myGame.AddComponent<Appsflyer>();
+        myGame.AddComponent<MopubManager>();
+        myGame.AddComponent<ElbeLorAdManager>();
+        myGame.AddComponent<Purchaser>();
+        myGame.AddComponent<FacebookUtilities>();
+        new GameObject("InitGame").AddComponent<InitGame>();
+    }
+
+    private static void BuildMainScene()
+    {
+        NewCamera();
+        new GameObject("MainSceneManager").AddComponent<MainSceneManager>();
+    }
+
+    /// <summary>
+    /// The board is a world-space canvas in pixel units (scale 0.01): the word region above, the
+    /// wheel below, the swipe line and the word preview between them.
+    /// </summary>
+    private static void BuildGameScene()
+    {
+        NewCamera();
+        var board = new GameObject("Board");
+        board.SetActive(false);
+        board.transform.localScale = Vector3.one * 0.01f;
+        var regionObject = Child(board, "WordRegion");
+        ((RectTransform)regionObject.transform).sizeDelta = new Vector2(680, 520);
+        regionObject.transform.localPosition = new Vector3(0, 265, 1);
+        var region = regionObject.AddComponent<WordRegion>();
+        Child(board, "LineDrawer").AddComponent<LineDrawer>();
+        var pan = Child(board, "Pan").AddComponent<Pan>();
+        pan.transform.localPosition = new Vector3(0, -420, 0);
+        Child(pan.gameObject, "CenterPoint");
+        pan.radius = 150;
+        pan.letter = Resources.Load<GameObject>("Prefabs/Game/Letter");
+        var preview = Child(board, "TextPreview").AddComponent<TextPreview>();
+        preview.transform.localPosition = new Vector3(0, -190, 0);
+        preview.letter = pan.letter;
+        region.textPreview = preview;
+        region.cell = Resources.Load<GameObject>("Prefabs/Game/Cell");
+        region.letter = pan.letter;
+        board.SetActive(true);
+        new GameObject("GameSceneManager").AddComponent<GameSceneManager>();
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    private static GameObject Button(GameObject parent, string name)
+    {
+        GameObject go = Child(parent, name);
+        go.AddComponent<Image>();
+        go.AddComponent<Button>();
+        return go;
+    }
+
+    private static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    /// <summary>
+    /// Pages for a PageView and one selector per page, each with the "Active" mark the guide
+    /// dialogs switch.
+    /// </summary>
+    private static void Pages(GameObject dialog, Component guide, int count)
+    {
+        var pageView = Child(dialog, "PageView").AddComponent<PageView>();
+        pageView.content = Child(pageView.gameObject, "Content").transform;
+        var selectors = new List<GameObject>();
+        for (int i = 0; i < count; i++)
+        {
+            Child(pageView.content.gameObject, "Page" + (i + 1)).AddComponent<Image>();
+            GameObject selector = Child(dialog, "Selector" + (i + 1));
+            Child(selector, "Active");
+            selectors.Add(selector);
+        }
+        Set(guide, "pageView", pageView);
+        Set(guide, "selectors", selectors);
+    }
+
+    private static GameObject Prefab(string path)
+    {
+        string name = path.Substring(path.LastIndexOf('/') + 1);
+        var go = new GameObject(name);
+        switch (path)
+        {
+            case "Prefabs/Common/SceneTransition":
+                go.tag = "Transition";
+                var transition = go.AddComponent<Transition>();
+                transition.max = 30;
+                transition.min = 0;
+                transition.transVelo = 2;
+                Child(go, "Mask");
+                break;
+            case "Prefabs/Common/sceneSwitcher":
+                go.AddComponent<SceneSwitch>();
+                break;
+            case "Prefabs/Common/TopCanvas":
+                go.AddComponent<TopCanvasManager>();
+                break;
+            case "Prefabs/UI/MainSceneUI":
+                go.AddComponent<MainSceneUIManager>();
+                break;
+            case "Prefabs/UI/GameSceneUI":
+                var ui = go.AddComponent<GameSceneUIManager>();
+                ui.hintBtn = Button(go, "Hint");
+                ui.shuffleBtn = Button(go, "Shuffle");
+                break;
+            case "Prefabs/UI/ChapterSceneUI":
+                go.AddComponent<ChapterSceneUIManager>();
+                break;
+            case "Prefabs/UI/DailySceneUI":
+                go.AddComponent<DailySceneUIManager>();
+                break;
+            case "Prefabs/UI/Dialogs/Dialogs":
+                go.AddComponent<DialogManager>();
+                break;
+            case "Prefabs/UI/Dialogs/HowToPlayDlg":
+                Pages(go, go.AddComponent<HowToPlayDlg>(), 3);
+                break;
+            case "Prefabs/UI/Dialogs/HowToPlayExtraDlg":
+                Pages(go, go.AddComponent<HowToPlayExtraDlg>(), 2);
+                break;
+            case "Prefabs/UI/Tutorials/Tutorial1":
+                go.AddComponent<Tutorial1>();
+                Child(go, "Line1").AddComponent<LineRenderer>();
+                Child(go, "Line2").AddComponent<LineRenderer>();
+                break;
+            case "Prefabs/Game/Cell":
+                var cell = go.AddComponent<Cell>();
+                cell.cellBg = Child(go, "cellBg");
+                cell.cellBg.AddComponent<Image>();
+                cell.letter = Child(cell.cellBg, "letter");
+                cell.letter.AddComponent<Image>();
+                break;
+            case "Prefabs/Game/Letter":
+                go.AddComponent<Image>();
+                break;
+            default:
+                Type type = Engine.FindType(name);
+                if (type != null) go.AddComponent(type);
+                break;
+        }
+        return go;
+    }
+}

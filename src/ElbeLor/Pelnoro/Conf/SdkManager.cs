@@ -1,0 +1,22 @@
+using Facebook.Unity;
+using UnityEngine;
+
+namespace ElbeLor.Pelnoro.Conf
+{
+    /// <summary>
+    /// Starts the SDKs that must be ready at launch. Facebook restores a kept login during Init, so
+    /// FacebookUtilities.CheckFacebookLogin answers correctly from the first scene on.
+    /// </summary>
+    public static class SdkManager
+    {
+        public static void InitSDK()
+        {
+            FB.Init(OnFacebookInitialized);
+        }
+
+        private static void OnFacebookInitialized()
+        {
+            Debug.Log("Facebook initialized, logged in: " + FB.IsLoggedIn);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+
+namespace ElbeLor.Pelnoro.Core
+{
+    /// <summary>
+    /// What the scene managers do when the app goes to the background, comes back or quits.
+    /// </summary>
+    public static class ApplicationController
+    {
+        public static void ProcessApplicationPause(bool isPause)
+        {
+            if (isPause)
+            {
+                Leave();
+            }
+            else
+            {
+                NotificationManager.UnregisterAllNotifications();
+                // Leaving to rate, mail, update or watch a video clears this flag; once back, the
+                // next leave counts as going to the desktop again.
+                GlobalVariables.ResumeFromDesktop = true;
+            }
+        }
+
+        public static void ProcessApplicationQuit()
+        {
+            Leave();
+        }
+
+        /// <summary>
+        /// Saves with the quit time that TimeManager.GetLeaveDay reads, and schedules the reminders
+        /// when the player allows them.
+        /// </summary>
+        private static void Leave()
+        {
+            UserData.Instance.GetService().LastQuitTime = DateTime.Now.Ticks;
+            UserData.Instance.Save();
+            if (UserData.Instance.GetService().NotificationEnabled)
+            {
+                NotificationManager.RegisterNotifications();
+            }
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace ElbeLor.Pelnoro.Core
+{
+    /// <summary>
+    /// The letter wheel: the level's letters sit in a circle round the "CenterPoint" child, one child
+    /// per letter named by its letter.
+    /// </summary>
+    public class Pan : MonoBehaviour
+    {
+        public GameObject letter;
+        public Vector3 letterScale = Vector3.one;
+        public float radius = 1.2f;
+        private Transform centerPoint;
+
+        public static Pan Instance { get; private set; }
+
+        void Awake()
+        {
+            Instance = this;
+            centerPoint = transform.Find("CenterPoint");
+        }
+
+        /// <summary>
+        /// Lays out BaseLetterOrder, or BaseLetters when no order is given.
+        /// </summary>
+        public void Load(LevelData levelData)
+        {
+            string letters = string.IsNullOrEmpty(levelData.BaseLetterOrder) ? levelData.BaseLetters : levelData.BaseLetterOrder;
+            for (int i = 0; i < letters.Length; i++)
+            {
+                GameObject go = Instantiate(letter, centerPoint);
+                go.name = letters[i].ToString();
+                go.GetComponent<Image>().sprite = Resources.Load<Sprite>("Textures/Words/" + letters[i]);
+                go.transform.localScale = letterScale;
+                go.transform.localPosition = SlotPosition(i, letters.Length);
+            }
+        }
+
+        public void Clear()
+        {
+            // Detached first, so the new level's letters are the only children even before the old
+            // ones are destroyed at the end of the frame.
+            List<Transform> old = new List<Transform>();
+            foreach (Transform child in centerPoint)
+            {
+                old.Add(child);
+            }
+            foreach (Transform child in old)
+            {
+                child.SetParent(null);
+                Destroy(child.gameObject);
+            }
+        }
+
+        /// <summary>
+        /// Moves every letter to another letter's place; with two or more letters the order always
+        /// changes.
+        /// </summary>
+        public void Shuffle()
+        {
+            int n = centerPoint.childCount;
+            if (n < 2)
+            {
+                return;
+            }
+            int shift = Random.Range(1, n);
+            for (int i = 0; i < n; i++)
+            {
+                Vector3 target = SlotPosition((i + shift) % n, n);
+                iTween.MoveTo(centerPoint.GetChild(i).gameObject, iTween.Hash("position", target, "islocal", true, "time", 0.25f, "easeType", iTween.EaseType.easeOutQuad));
+            }
+        }
+
+        /// <summary>
+        /// Slot i of n on the circle, the first at the top, going clockwise.
+        /// </summary>
+        private Vector3 SlotPosition(int i, int n)
+        {
+            float angle = Mathf.PI / 2 - 2 * Mathf.PI * i / n;
+            return new Vector3(radius * Mathf.Cos(angle), radius * Mathf.Sin(angle), 0);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+namespace ElbeLor.Pelnoro.Core.UI
+{
+    /// <summary>
+    /// The chapter screen's canvas. Like the other screens it lives under "UI" for the whole run and
+    /// is hidden until its scene shows it.
+    /// </summary>
+    public class ChapterSceneUIManager : MonoBehaviour
+    {
+        public static ChapterSceneUIManager Instance { get; private set; }
+
+        void Awake()
+        {
+            Instance = this;
+            transform.SetParent(GameObject.Find("UI").transform, false);
+            gameObject.SetActive(false);
+        }
+
+        public void UpdateCamera()
+        {
+            Functions.Instance.UpdateCamera(gameObject, "UI", UIConfig.BaseUISortingOrder);
+        }
+
+        public void HideUI()
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace ElbeLor.Pelnoro.Core.UI
+{
+    /// <summary>
+    /// The daily screen's canvas, with the coin counter that coin rewards fly to in DailyScene. Like
+    /// the other screens it lives under "UI" for the whole run and is hidden until shown.
+    /// </summary>
+    public class DailySceneUIManager : MonoBehaviour
+    {
+        public Image coinImg;
+        public Text coinLabel;
+
+        public static DailySceneUIManager Instance { get; private set; }
+
+        void Awake()
+        {
+            Instance = this;
+            transform.SetParent(GameObject.Find("UI").transform, false);
+            gameObject.SetActive(false);
+        }
+
+        public void UpdateCamera()
+        {
+            Functions.Instance.UpdateCamera(gameObject, "UI", UIConfig.BaseUISortingOrder);
+        }
+
+        public void HideUI()
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

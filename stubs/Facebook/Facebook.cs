@@ -1,0 +1,179 @@
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity): a sign-in service. Login signs in the
+// local test user of users.json (beside this file) at once; the Graph API answers that user, their
+// friends, invitable friends and the app requests sent to them from the same file. App requests the
+// game sends or deletes are kept in memory and printed. As the SDK keeps its access token, the
+// login is kept in the save folder and restored by Init.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Facebook.MiniJSON;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+    public enum HttpMethod { GET, POST, DELETE }
+
+    public interface IResult
+    {
+        /// <summary>Null on success.</summary>
+        string Error { get; }
+
+        /// <summary>The answer as MiniJSON gives JSON: objects, List&lt;object&gt; arrays, strings.</summary>
+        IDictionary<string, object> ResultDictionary { get; }
+    }
+
+    public interface ILoginResult : IResult { }
+
+    public interface IGraphResult : IResult { }
+
+    public interface IAppRequestResult : IResult
+    {
+        IEnumerable<string> To { get; }
+    }
+
+    internal sealed class Result : ILoginResult, IGraphResult, IAppRequestResult
+    {
+        public string Error { get; set; }
+
+        public IDictionary<string, object> ResultDictionary { get; set; }
+
+        public IEnumerable<string> To { get; set; }
+    }
+
+    public class AccessToken
+    {
+        /// <summary>The signed-in user's token, or null when nobody is logged in.</summary>
+        public static AccessToken CurrentAccessToken { get; internal set; }
+
+        public string UserId { get; private set; }
+
+        internal AccessToken(string userId) { UserId = userId; }
+    }
+
+    public static class FB
+    {
+        private static Dictionary<string, object> users;
+        /// <summary>The app requests sent to the user that have not been deleted.</summary>
+        private static List<Dictionary<string, object>> inbox;
+        private static int sentCount;
+
+        /// <summary>Every app request the game sent, one entry per recipient: the recipient's id and the request's data.</summary>
+        public static readonly List<KeyValuePair<string, string>> SentRequests = new List<KeyValuePair<string, string>>();
+
+        public static bool IsInitialized { get; private set; }
+
+        public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+
+        /// <summary>Reads users.json afresh (so deleted requests come back) and restores a kept login.</summary>
+        public static void Init(InitDelegate onInitComplete = null)
+        {
+            users = Json.Deserialize(File.ReadAllText(DataFile())) as Dictionary<string, object>;
+            inbox = ((List<object>)users["appRequests"]).Cast<Dictionary<string, object>>().ToList();
+            AccessToken.CurrentAccessToken = File.Exists(TokenFile()) ? new AccessToken(File.ReadAllText(TokenFile())) : null;
+            IsInitialized = true;
+            Console.WriteLine("[Facebook] initialized, logged in: " + IsLoggedIn);
+            if (onInitComplete != null) onInitComplete();
+        }
+
+        /// <summary>Logs the test user in at once; the login is never refused or cancelled.</summary>
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            string id = (string)User()["id"];
+            File.WriteAllText(TokenFile(), id);
+            AccessToken.CurrentAccessToken = new AccessToken(id);
+            Console.WriteLine("[Facebook] logged in " + id + " (" + User()["name"] + ") with " + string.Join(",", permissions ?? new string[0]));
+            if (callback != null) callback(new Result { ResultDictionary = new Dictionary<string, object> { { "user_id", id } } });
+        }
+
+        public static void LogOut()
+        {
+            File.Delete(TokenFile());
+            AccessToken.CurrentAccessToken = null;
+            Console.WriteLine("[Facebook] logged out");
+        }
+
+        /// <summary>
+        /// Answers "/me", "/me/friends", "/me/invitable_friends" and "/me/apprequests" (the fields
+        /// asked for are ignored: people come with id, name and picture, requests with id, from,
+        /// message and data) and DELETE "/{request id}".
+        /// </summary>
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
+        {
+            string path = query.Split('?')[0].Trim('/');
+            Result result = new Result();
+            if (method == HttpMethod.DELETE)
+            {
+                if (inbox.RemoveAll(r => (string)r["id"] == path) > 0)
+                {
+                    Console.WriteLine("[Facebook] deleted app request " + path);
+                    result.ResultDictionary = new Dictionary<string, object> { { "success", true } };
+                }
+                else
+                {
+                    result.Error = "Unknown app request " + path;
+                }
+            }
+            else if (path == "me")
+            {
+                result.ResultDictionary = Person(User());
+            }
+            else if (path == "me/friends" || path == "me/invitable_friends")
+            {
+                string list = path == "me/friends" ? "friends" : "invitableFriends";
+                result.ResultDictionary = Data(((List<object>)users[list]).Select(p => Person((Dictionary<string, object>)p)));
+            }
+            else if (path == "me/apprequests")
+            {
+                result.ResultDictionary = Data(inbox.Select(Request));
+            }
+            else
+            {
+                result.Error = "Unsupported query " + query;
+            }
+            if (callback != null) callback(result);
+        }
+
+        /// <summary>Sends a request to each id in to: recorded in SentRequests and printed.</summary>
+        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            List<string> recipients = to == null ? new List<string>() : to.ToList();
+            string requestId = "sent-" + (++sentCount);
+            foreach (string id in recipients)
+            {
+                SentRequests.Add(new KeyValuePair<string, string>(id, data));
+            }
+            Console.WriteLine("[Facebook] app request " + requestId + " \"" + title + ": " + message + "\" (" + data + ") to " + string.Join(", ", recipients));
+            if (callback != null)
+            {
+                callback(new Result { ResultDictionary = new Dictionary<string, object> { { "request", requestId } }, To = recipients });
+            }
+        }
+
+        private static Dictionary<string, object> User() { return (Dictionary<string, object>)users["user"]; }
+
+        private static Dictionary<string, object> Data(IEnumerable<object> items) { return new Dictionary<string, object> { { "data", items.ToList() } }; }
+
+        /// <summary>A person as the Graph API gives one: the picture URL sits in picture.data.url.</summary>
+        private static Dictionary<string, object> Person(Dictionary<string, object> p)
+        {
+            Dictionary<string, object> picture = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", p["picture"] } } } };
+            return new Dictionary<string, object> { { "id", p["id"] }, { "name", p["name"] }, { "picture", picture } };
+        }
+
+        private static object Request(Dictionary<string, object> r)
+        {
+            Dictionary<string, object> sender = ((List<object>)users["friends"]).Cast<Dictionary<string, object>>().First(f => (string)f["id"] == (string)r["from"]);
+            Dictionary<string, object> from = new Dictionary<string, object> { { "id", sender["id"] }, { "name", sender["name"] } };
+            return new Dictionary<string, object> { { "id", r["id"] }, { "from", from }, { "message", r["message"] }, { "data", r["data"] } };
+        }
+
+        private static string DataFile([CallerFilePath] string source = "") { return Path.Combine(Path.GetDirectoryName(source), "users.json"); }
+
+        private static string TokenFile() { return Path.Combine(UnityEngine.Application.persistentDataPath, "facebook_token"); }
+    }
+}

@@ -1,0 +1,32 @@
+// Settings of the game server stand-in, read from server.json beside the program.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+/// <summary>
+/// The port, the version check's answer (version#force#text) and the levels of players known
+/// before any save, keyed by Facebook id (the test user's friends).
+/// </summary>
+public class ServerSettings
+{
+    public int Port { get; set; } = 8787;
+
+    public int Version { get; set; } = 12;
+
+    public int Force { get; set; }
+
+    public string Text { get; set; } = string.Empty;
+
+    public Dictionary<string, int> Levels { get; set; } = new Dictionary<string, int>();
+
+    public static ServerSettings Load()
+    {
+        string path = Path.Combine(AppContext.BaseDirectory, "server.json");
+        if (!File.Exists(path))
+        {
+            return new ServerSettings();
+        }
+        return JsonSerializer.Deserialize<ServerSettings>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+    }
+}
