@@ -118,7 +118,7 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        static readonly List<Tween> tweens = new List<Tween>();
+        static List<Tween> tweens = new List<Tween>();
         static GameObject manager;
 
         // Kills the target's tweens; with complete, each first jumps to its end and completes.

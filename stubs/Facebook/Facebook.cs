@@ -63,7 +63,7 @@ namespace Facebook.Unity
         private static int sentCount;
 
         /// <summary>Every app request the game sent, one entry per recipient: the recipient's id and the request's data.</summary>
-        public static readonly List<KeyValuePair<string, string>> SentRequests = new List<KeyValuePair<string, string>>();
+        public static List<KeyValuePair<string, string>> SentRequests = new List<KeyValuePair<string, string>>();
 
         public static bool IsInitialized { get; private set; }
 

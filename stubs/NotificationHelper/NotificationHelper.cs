@@ -15,7 +15,7 @@ public static class NotificationHelper
     }
 
     /// <summary>The notifications now scheduled; sending an id again replaces its entry.</summary>
-    public static readonly List<Notification> Scheduled = new List<Notification>();
+    public static List<Notification> Scheduled = new List<Notification>();
 
     public static void SendNotification(int id, TimeSpan delay, string title, string message, Color32 bgColor, bool sound, bool vibrate, bool lights, string bigIcon)
     {

@@ -72,7 +72,6 @@ namespace UnityEngine.Purchasing
     public class Product
     {
         public ProductDefinition definition { get; private set; }
-        public bool availableToPurchase { get { return true; } }
 
         internal Product(ProductDefinition definition)
         {
