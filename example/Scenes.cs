@@ -168,6 +168,21 @@ public static class Scenes
             case "Prefabs/UI/Dialogs/HowToPlayExtraDlg":
                 Pages(go, go.AddComponent<HowToPlayExtraDlg>(), 2);
                 break;
+            case "Prefabs/UI/Dialogs/ShopDlg":
+                // Five coin packs (coins and price), then the no-ads item (price only).
+                var shop = go.AddComponent<ShopDlg>();
+                var coinTexts = new List<Text>();
+                var priceTexts = new List<Text>();
+                for (int i = 1; i <= 6; i++)
+                {
+                    GameObject item = Child(go, "Item" + i);
+                    if (i < 6) coinTexts.Add(Child(item, "coinNum").AddComponent<Text>());
+                    priceTexts.Add(Child(item, "price").AddComponent<Text>());
+                    shop.noAdItem = item;
+                }
+                shop.coinNumTexts = coinTexts.ToArray();
+                shop.coinPriceTexts = priceTexts.ToArray();
+                break;
             case "Prefabs/UI/Tutorials/Tutorial1":
                 go.AddComponent<Tutorial1>();
                 Child(go, "Line1").AddComponent<LineRenderer>();
