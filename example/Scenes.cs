@@ -169,8 +169,11 @@ public static class Scenes
                 Pages(go, go.AddComponent<HowToPlayExtraDlg>(), 2);
                 break;
             case "Prefabs/UI/Dialogs/ShopDlg":
-                // Five coin packs (coins and price), then the no-ads item (price only).
+                // Five coin packs (coins and price), then the no-ads item (price only); the sale row.
                 var shop = go.AddComponent<ShopDlg>();
+                shop.superSaleItem = Child(go, "superSaleItem");
+                shop.superSaleText = Child(shop.superSaleItem, "superSaleText").AddComponent<Text>();
+                shop.superSalePrice = Child(shop.superSaleItem, "superSalePrice").AddComponent<Text>();
                 var coinTexts = new List<Text>();
                 var priceTexts = new List<Text>();
                 for (int i = 1; i <= 6; i++)
