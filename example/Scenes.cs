@@ -162,12 +162,6 @@ public static class Scenes
             case "Prefabs/UI/Dialogs/Dialogs":
                 go.AddComponent<DialogManager>();
                 break;
-            case "Prefabs/UI/Dialogs/HowToPlayDlg":
-                Pages(go, go.AddComponent<HowToPlayDlg>(), 3);
-                break;
-            case "Prefabs/UI/Dialogs/HowToPlayExtraDlg":
-                Pages(go, go.AddComponent<HowToPlayExtraDlg>(), 2);
-                break;
             case "Prefabs/UI/Dialogs/ShopDlg":
                 // Five coin packs (coins and price), then the no-ads item (price only); the sale row.
                 var shop = go.AddComponent<ShopDlg>();
@@ -180,11 +174,17 @@ public static class Scenes
                 {
                     GameObject item = Child(go, "Item" + i);
                     if (i < 6) coinTexts.Add(Child(item, "coinNum").AddComponent<Text>());
+                    else shop.noAdItem = item;
                     priceTexts.Add(Child(item, "price").AddComponent<Text>());
-                    shop.noAdItem = item;
                 }
                 shop.coinNumTexts = coinTexts.ToArray();
                 shop.coinPriceTexts = priceTexts.ToArray();
+                break;
+            case "Prefabs/UI/Dialogs/HowToPlayDlg":
+                Pages(go, go.AddComponent<HowToPlayDlg>(), 3);
+                break;
+            case "Prefabs/UI/Dialogs/HowToPlayExtraDlg":
+                Pages(go, go.AddComponent<HowToPlayExtraDlg>(), 2);
                 break;
             case "Prefabs/UI/Tutorials/Tutorial1":
                 go.AddComponent<Tutorial1>();
