@@ -36,13 +36,16 @@ namespace ElbeLor.Pelnoro.Core
         }
 
         /// <summary>
-        /// Readies the tutorials for the level being loaded: the last level's overlay goes, the
+        /// Readies the tutorials for the level being loaded: an overlay still up had its level
+        /// finished past it (the TIP one does not hold the board), so its step counts as done; the
         /// prize-button step ends, and once every step is done the manager retires.
         /// </summary>
         public void AddTutorial()
         {
-            Destroy(current);
-            current = null;
+            if (current != null)
+            {
+                FinishTutorial();
+            }
             if (UserData.Instance.GetService().TutorialProgress == 6)
             {
                 UserData.Instance.GetService().TutorialProgress = 7;
