@@ -77,7 +77,7 @@ public static class Scenes
         pan.letter = Resources.Load<GameObject>("Prefabs/Game/Letter");
         var preview = Child(board, "TextPreview").AddComponent<TextPreview>();
         preview.transform.localPosition = new Vector3(0, -190, 0);
-        preview.letter = pan.letter;
+        preview.letter = Resources.Load<GameObject>("Prefabs/Game/FlyingLetter");
         region.textPreview = preview;
         region.cell = Resources.Load<GameObject>("Prefabs/Game/Cell");
         region.letter = pan.letter;
@@ -175,9 +175,9 @@ public static class Scenes
                 break;
             case "Prefabs/Game/Cell":
                 var cell = go.AddComponent<Cell>();
-                cell.cellBg = Child(go, "cellBg");
-                cell.cellBg.AddComponent<Image>();
-                cell.letter = Child(cell.cellBg, "letter");
+                cell.cellBg = go;
+                go.AddComponent<Image>();
+                cell.letter = Child(go, "letter");
                 cell.letter.AddComponent<Image>();
                 break;
             case "Prefabs/Game/Letter":

@@ -10,8 +10,11 @@ public static class GameConfig
 
     public static readonly string[] ChapterThemes = { "Morning Coffee", "Garden Walk", "Seaside", "Mountain Trail", "City Lights", "Starry Night" };
 
-    /// <summary>Coins for clearing a chapter, indexed by Chapter - 2 when the chapter just left is cleared.</summary>
-    public static readonly int[] ChapterRewards = { 50, 60, 70, 80, 90, 100 };
+    /// <summary>
+    /// Coins for clearing a chapter, indexed by Chapter - 2 once Chapter has moved on; Chapter stays
+    /// at the last chapter when that is cleared, so it pays the last entry again.
+    /// </summary>
+    public static readonly int[] ChapterRewards = { 50, 60, 70, 80, 90 };
 
     // Indexes into Prices.
     public const int StartCoin = 0;

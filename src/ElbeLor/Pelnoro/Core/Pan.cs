@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -56,21 +57,26 @@ namespace ElbeLor.Pelnoro.Core
         }
 
         /// <summary>
-        /// Moves every letter to another letter's place; with two or more letters the order always
-        /// changes.
+        /// Deals the letters to the slots in a new random order, never the one they are in; the
+        /// children keep the order of their slots, the first at the top.
         /// </summary>
         public void Shuffle()
         {
-            int n = centerPoint.childCount;
-            if (n < 2)
+            List<Transform> letters = new List<Transform>();
+            foreach (Transform child in centerPoint)
             {
-                return;
+                letters.Add(child);
             }
-            int shift = Random.Range(1, n);
-            for (int i = 0; i < n; i++)
+            List<Transform> order;
+            do
             {
-                Vector3 target = SlotPosition((i + shift) % n, n);
-                iTween.MoveTo(centerPoint.GetChild(i).gameObject, iTween.Hash("position", target, "islocal", true, "time", 0.25f, "easeType", iTween.EaseType.easeOutQuad));
+                order = letters.OrderBy(l => Random.value).ToList();
+            }
+            while (order.SequenceEqual(letters));
+            for (int i = 0; i < order.Count; i++)
+            {
+                order[i].SetSiblingIndex(i);
+                iTween.MoveTo(order[i].gameObject, iTween.Hash("position", SlotPosition(i, order.Count), "islocal", true, "time", 0.25f, "easeType", iTween.EaseType.easeOutQuad));
             }
         }
 

@@ -1128,11 +1128,12 @@ namespace ElbeLor.Pelnoro.Core
                 AchievementManager.Instance.AchievementProgressForward(Constants.TypeExtraWordFound, 1);
                 // While tutorial 4 is active, the extra word is held in currCheckWord and not
                 // recorded here. The tutorial flow handles it from there.
-                if (!TutorialManager.Instance.CheckCurrentTutorial(4))
+                if (TutorialManager.Instance == null || !TutorialManager.Instance.CheckCurrentTutorial(4))
                 {
                     textPreview.FadeOut();
                     ProcessFoundExtraWord(checkWord);
                     textPreview.SetValidColor();
+                    textPreview.ShowExtraWordAnime();
                     ShowCheer();
                 }
                 else
