@@ -16,9 +16,6 @@ namespace ElbeLor.Pelnoro.Core
             else
             {
                 NotificationManager.UnregisterAllNotifications();
-                // Leaving to rate, mail, update or watch a video clears this flag; once back, the
-                // next leave counts as going to the desktop again.
-                GlobalVariables.ResumeFromDesktop = true;
             }
         }
 
