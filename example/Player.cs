@@ -110,6 +110,8 @@ public static class Player
         if (go == null) return "nothing at " + path;
         Toggle toggle = go.GetComponents<Toggle>().FirstOrDefault();
         Button button = go.GetComponents<Button>().FirstOrDefault();
+        Graphic target = go.GetComponents<Graphic>().FirstOrDefault();
+        if (target != null && !target.raycastTarget) return path + " does not take clicks";
         if (toggle != null && toggle.interactable) toggle.isOn = !toggle.isOn;
         else if (button != null && button.interactable) button.onClick.Invoke();
         else return path + " is not a live button";
