@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Networking: real HTTP through HttpClient, finished when the response
-// (or the failure) arrives; a failed request leaves an error and an empty text.
+// Stand-in for UnityEngine.Networking: real HTTP through HttpClient; the response (or the failure)
+// is awaited at the next frame, so simulated frames cannot outrun it and a request takes one frame.
+// A failed request leaves an error and an empty text.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -46,7 +47,7 @@ namespace UnityEngine.Networking
         public AsyncOperation SendWebRequest()
         {
             Task task = Fetch();
-            var op = new AsyncOperation { finished = () => task.IsCompleted };
+            var op = new AsyncOperation { finished = () => { task.Wait(); return true; } };
             Engine.operations.Add(op);
             return op;
         }
