@@ -168,6 +168,9 @@ public static class Scenes
             case "Prefabs/UI/Dialogs/HowToPlayExtraDlg":
                 Pages(go, go.AddComponent<HowToPlayExtraDlg>(), 2);
                 break;
+            case "Prefabs/UI/Dialogs/DailySpinDlg":
+                go.AddComponent<DailySpinDlg>().button = Button(go, "Spin");
+                break;
             case "Prefabs/UI/Tutorials/Tutorial1":
                 go.AddComponent<Tutorial1>();
                 Child(go, "Line1").AddComponent<LineRenderer>();

@@ -15,7 +15,7 @@ public static class DailySpinConfig
         Entry(0, SpinRewardCoin, 20, 30),
         Entry(1, SpinRewardHintDiscount, 20, 10),
         Entry(2, SpinRewardCoin, 50, 20),
-        Entry(3, SpinRewardHintDiscount, 50, 5),
+        Entry(3, SpinRewardHintDiscount, 60, 5),
         Entry(4, SpinRewardCoin, 100, 10),
         Entry(5, SpinRewardCoin, 30, 25),
     };
