@@ -177,6 +177,7 @@ public static class Player
             else if (c is Image i && i.sprite != null) sb.Append(" [" + i.sprite.name + "]");
             else if (c is Toggle g) sb.Append(g.isOn ? " (on)" : " (off)");
             else if (c is Button b) sb.Append(b.interactable ? " (button)" : " (button, disabled)");
+            if (c is Image f && f.fillAmount < 1f) sb.Append(" (fill " + f.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + ")");
         }
         sb.AppendLine();
         foreach (Transform child in go.transform) Print(sb, child.gameObject, depth + 1);

@@ -152,6 +152,11 @@ public static class Scenes
                 var ui = go.AddComponent<GameSceneUIManager>();
                 ui.hintBtn = Button(go, "Hint");
                 ui.shuffleBtn = Button(go, "Shuffle");
+                // The daily bar starts empty, its stages' butterfly marks hidden until reached.
+                ui.dailyProgressBar = Child(go, "dailyProgressBar");
+                ui.fillImg = Child(ui.dailyProgressBar, "fill").AddComponent<Image>();
+                ui.fillImg.fillAmount = 0;
+                for (int i = 1; i <= 3; i++) Child(Child(ui.dailyProgressBar, "Stage" + i), "Finished").SetActive(false);
                 break;
             case "Prefabs/UI/ChapterSceneUI":
                 go.AddComponent<ChapterSceneUIManager>();

@@ -1227,13 +1227,12 @@ namespace ElbeLor.Pelnoro.Core
                 AudioManager.Instance.PlayAudioEffect("3 times right");
             }
             int coinCnt = 0;
-            // A cell with a star pays out straight away and loses its star. A hidden coin-letter
-            // cell adds to coinCnt, which is the amount passed to later payouts in the same word.
+            // A cell with a star pays out straight away and loses its star.
             foreach (var item in answerInfo[checkWord])
             {
                 if (item.coin != null)
                 {
-                    doRewardCoin(coinCnt, item, 1);
+                    doRewardCoin(GameConfig.Prices[GameConfig.LetterCoin], item, 1);
                     GameObject.Destroy(item.coin);
                     item.coin = null;
                 }

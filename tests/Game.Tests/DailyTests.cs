@@ -1,0 +1,252 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using ElbeLor.Pelnoro.Core;
+using ElbeLor.Pelnoro.Core.UI;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The daily challenge on a known puzzle written as today's challenge file: the butterfly, the
+/// progress bar, the reward, what the button answers, resuming, the tutorial, and the day and
+/// month change rules of the login check.
+/// </summary>
+public class DailyTests : IDisposable
+{
+    // Seven answers, so the bar's stages sit at 2, 3 and 4 butterflies. RAGED, the coin word,
+    // crosses GEAR, AGED, RAG and GRADE.
+    private const string Puzzle = "{\"BaseLetters\":\"EGDRA\",\"Row\":6,\"Col\":7,"
+        + "\"Answers\":[\"RAG\",\"AGED\",\"DEAR\",\"DRAG\",\"GEAR\",\"GRADE\",\"RAGED\"],\"ExtraWords\":[\"AGE\",\"RED\"],"
+        + "\"WordMap\":\" D     GEAR    A AGED RAG  R   E  AGRADE G\",\"CoinWord\":\"RAGED\",\"WordCoinNum\":5}";
+    private static readonly string[] Answers = { "RAG", "AGED", "DEAR", "DRAG", "GEAR", "GRADE", "RAGED" };
+    private readonly string today = Path.Combine(AppContext.BaseDirectory, "Resources", "Challenges",
+        DateTime.Today.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + ".json");
+    private readonly string kept;
+
+    public DailyTests()
+    {
+        kept = File.Exists(today) ? File.ReadAllText(today) : null;
+        File.WriteAllText(today, Puzzle);
+    }
+
+    public void Dispose()
+    {
+        if (kept != null) File.WriteAllText(today, kept);
+        else File.Delete(today);
+    }
+
+    /// <summary>A player who has reached the daily's level, at the menu, the save arranged first.</summary>
+    private static string StartAtMenu(Action<UserDataStruct> arrange)
+    {
+        string save = Harness.NewSaveFolder();
+        Harness.Start(save);
+        Harness.Data.Level = Harness.Data.CurrentLevel = GameConfig.StartLevels[GameConfig.MinimumLevelOfDaily];
+        arrange(Harness.Data);
+        UserData.Instance.Save();
+        Harness.Start(save);
+        return save;
+    }
+
+    private static void StartDaily()
+    {
+        Player.Call("MainSceneUIManager.BtnDailyChallengeClicked");
+        Player.Wait(2);
+    }
+
+    private static void Play(string word)
+    {
+        Player.Swipe(word);
+        Player.Wait(2);
+    }
+
+    private static Dictionary<string, List<Cell>> Words
+    {
+        get { return (Dictionary<string, List<Cell>>)typeof(WordRegion).GetField("answerInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(WordRegion.Instance); }
+    }
+
+    private static Cell ButterflyCell
+    {
+        get { return Words[Harness.Data.CurrentButterflyWord][Harness.Data.CurrentButterflyWordIndex]; }
+    }
+
+    private static void AssertButterflyOn(Cell cell)
+    {
+        Vector3 at = WordRegion.Instance.butterFly.transform.position, letter = cell.letter.transform.position;
+        Assert.Equal(letter.x, at.x, 3);
+        Assert.Equal(letter.y, at.y, 3);
+    }
+
+    [Fact]
+    public void DailyButtonOpensTodaysPuzzleWithItsBarAndButterfly()
+    {
+        StartAtMenu(d => d.IfDailyTutorialCompleted = true);
+        Assert.True(MainSceneUIManager.Instance.btnDaily.activeSelf);
+        StartDaily();
+
+        Assert.Equal("GameScene", Harness.Scene);
+        Assert.Equal(GameLogic.GameType.DailyChallenge, GameLogic.Instance.Type);
+        Assert.Equal("Daily Challenge", GameSceneUIManager.Instance.chapterThemeText.text);
+        Assert.Equal(new[] { 2, 3, 4 }, GameSceneUIManager.Instance.requiredBeans);
+        string bar = Player.Show("GameSceneUI/dailyProgressBar");
+        Assert.Contains("Stage3\n    Text \"4\"", bar.Replace("\r", ""));
+        Assert.Contains("(fill 0.00)", bar);
+        Assert.DoesNotContain("Finished", bar);
+
+        // The butterfly sits on its word's second letter, and the first letter is hinted.
+        List<Cell> word = Words[Harness.Data.CurrentButterflyWord];
+        Assert.Equal(1, Harness.Data.CurrentButterflyWordIndex);
+        Assert.True(word[0].hinted && word[0].letter.activeSelf);
+        Assert.False(word[1].letter.activeSelf);
+        AssertButterflyOn(word[1]);
+        Assert.Null(TutorialDailyGame.Instance);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ButterflyIsCollectedByItsWordOrAWordOverItsCellAndAHintRevealsItsCell()
+    {
+        StartAtMenu(d => d.IfDailyTutorialCompleted = true);
+        StartDaily();
+        Animator wings = WordRegion.Instance.butterFly.GetComponent<Animator>();
+        Player.Swipe(Harness.Data.CurrentButterflyWord);
+        Assert.True(wings.GetBool("moving"));
+        Player.Wait(2);
+        Assert.False(wings.GetBool("moving"));
+        Assert.Equal(1, Harness.Data.ButterflyNum);
+        Assert.Equal(1f / 7, GameSceneUIManager.Instance.fillImg.fillAmount, 2);
+        AssertButterflyOn(ButterflyCell);
+
+        Func<string> over = () => Words.Where(w => w.Key != Harness.Data.CurrentButterflyWord && w.Value.Contains(ButterflyCell)
+            && !Harness.Data.DailyFilledWords.Contains(w.Key)).Select(w => w.Key).FirstOrDefault();
+        while (over() == null) Play(Harness.Data.CurrentButterflyWord);
+        int butterflies = Harness.Data.ButterflyNum;
+        Cell cell = ButterflyCell;
+        Play(over());
+        Assert.Equal(butterflies + 1, Harness.Data.ButterflyNum);
+        Assert.Equal((butterflies + 1f) / 7, GameSceneUIManager.Instance.fillImg.fillAmount, 2);
+        Assert.Contains("Finished", Player.Show("GameSceneUI/dailyProgressBar/Stage1"));
+        Assert.NotSame(cell, ButterflyCell);
+        AssertButterflyOn(ButterflyCell);
+
+        cell = ButterflyCell;
+        int coins = Harness.Data.Coin;
+        Player.Call("GameSceneUIManager.HintBtnClicked");
+        Player.Wait(2);
+        Assert.True(cell.hinted && cell.letter.activeSelf);
+        Assert.Equal(coins - GameConfig.Prices[GameConfig.HintPrice], Harness.Data.Coin);
+        Assert.NotSame(cell, ButterflyCell);
+        AssertButterflyOn(ButterflyCell);
+    }
+
+    [Fact]
+    public void FinishingPaysTheDailyRewardAndRecordsTheDay()
+    {
+        StartAtMenu(d => d.IfDailyTutorialCompleted = true);
+        StartDaily();
+        // RAG uncovers a star of the coin word first; the coin word is played last.
+        foreach (string word in Answers) Play(word);
+
+        Assert.True(Player.Find("Dialogs/DailyWinDlg") != null);
+        Assert.True(Harness.Data.IfDailyCompleted);
+        Assert.Contains(DateTime.Today.Day, Harness.Data.MonthlyProgress);
+        int coins = Harness.Data.Coin;
+        Player.Call("DailyWinDlg.BtnContinueClicked");
+        Player.Wait(3);
+        Assert.Equal(coins + GameConfig.Prices[GameConfig.DailyReward], Harness.Data.Coin);
+        Assert.Equal("DailyScene", Harness.Scene);
+
+        // The daily screen's way home, then the button again the same day.
+        Player.Call("SceneSwitch.SwitchToMainScene DailyScene");
+        Player.Wait(2);
+        StartDaily();
+        Assert.Equal("MainScene", Harness.Scene);
+        Assert.True(Player.Find("Dialogs/DailyCompleteDlg") != null);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ButtonShowsDailyCompleteAfterARestartTheSameDayAndUpdateWithoutAChallengeFile()
+    {
+        StartAtMenu(d => { d.IfDailyCompleted = true; d.LastLoginTime = DateTime.Today.Ticks; });
+        StartDaily();
+        Assert.True(Player.Find("Dialogs/DailyCompleteDlg") != null);
+        Assert.Equal("MainScene", Harness.Scene);
+
+        File.Delete(today);
+        StartAtMenu(d => { });
+        StartDaily();
+        Assert.True(Player.Find("Dialogs/UpdateDlg") != null);
+        Assert.Equal("MainScene", Harness.Scene);
+    }
+
+    [Fact]
+    public void FirstDailyShowsItsTutorialAndLeavingMidPuzzleKeepsBoardAndButterfly()
+    {
+        string save = StartAtMenu(d => { });
+        StartDaily();
+        string butterflyWord = Harness.Data.CurrentButterflyWord;
+        Assert.Contains(butterflyWord, TutorialDailyGame.Instance.infoText.text);
+        Play(Answers.First(w => w != butterflyWord));
+        Assert.Empty(Harness.Data.DailyFilledWords);
+        Play(butterflyWord);
+        Assert.True(Harness.Data.IfDailyTutorialCompleted);
+        Assert.True(TutorialDailyGame.Instance.info2.activeSelf);
+        Player.Call("TutorialDailyGame.FinishTutorial");
+        Assert.Null(TutorialDailyGame.Instance);
+
+        Player.Call("GameSceneUIManager.HintBtnClicked");
+        Player.Wait(2);
+        Func<string> board = () => string.Join(",", Words.OrderBy(w => w.Key).Select(w => w.Key + ":"
+            + string.Concat(w.Value.Select(c => c.filled ? 'F' : c.hinted ? 'H' : '-'))));
+        string before = board();
+        string word = Harness.Data.CurrentButterflyWord;
+        int index = Harness.Data.CurrentButterflyWordIndex;
+        Player.Quit();
+
+        Harness.Start(save);
+        StartDaily();
+        Assert.Equal(before, board());
+        Assert.Equal(new[] { butterflyWord }, Harness.Data.DailyFilledWords);
+        Assert.Equal(word, WordRegion.Instance.currButterflyWord);
+        Assert.Equal(index, Harness.Data.CurrentButterflyWordIndex);
+        AssertButterflyOn(ButterflyCell);
+        Assert.Null(TutorialDailyGame.Instance);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void NewDayResetsTheDailyAndNewMonthAlsoItsBeansAndBonuses()
+    {
+        Action<UserDataStruct> played = d =>
+        {
+            d.IfDailyCompleted = d.IfPlayedDailyToday = d.DailyHasSavedProgress = d.Spinned = true;
+            d.ButterflyNum = 4;
+            d.BeanNum = 3;
+            d.DailyBonusClaimed[0] = true;
+            d.LastLoginTime = DateTime.Today.AddDays(-1).Ticks;
+            d.LastLoginYear = DateTime.Today.Year;
+            d.LastLoginMonth = DateTime.Today.Month;
+        };
+        StartAtMenu(played);
+        UserDataStruct data = Harness.Data;
+        Assert.False(data.IfDailyCompleted || data.IfPlayedDailyToday || data.DailyHasSavedProgress || data.Spinned);
+        Assert.Equal(0, data.ButterflyNum);
+        Assert.Equal(3, data.BeanNum);
+        Assert.True(data.DailyBonusClaimed[0]);
+        Assert.Equal(DateTime.Today.Ticks, data.LastLoginTime);
+
+        DateTime lastMonth = DateTime.Today.AddMonths(-1);
+        StartAtMenu(d => { played(d); d.LastLoginYear = lastMonth.Year; d.LastLoginMonth = lastMonth.Month; });
+        data = Harness.Data;
+        Assert.False(data.IfDailyCompleted);
+        Assert.Equal(0, data.BeanNum);
+        Assert.False(data.DailyBonusClaimed[0]);
+        Assert.Equal(DateTime.Today.Month, data.LastLoginMonth);
+        Assert.Equal(DateTime.Today.Year, data.LastLoginYear);
+        StartDaily();
+        Assert.Equal("GameScene", Harness.Scene);
+    }
+}
