@@ -1,13 +1,13 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): a sign-in service. Login signs in the
-// local test user of users.json (beside this file) at once; the Graph API answers that user, their
-// friends, invitable friends and the app requests sent to them from the same file. App requests the
-// game sends or deletes are kept in memory and printed. As the SDK keeps its access token, the
-// login is kept in the save folder and restored by Init.
+// local test user of users.json (shipped beside the program) at once; the Graph API answers that
+// user, their friends, invitable friends and the app requests sent to them from the same file. The
+// file's picture paths are served by the game server the game uses (GAME_SERVER_URL, else
+// Config/Network's ServerURL). App requests the game sends or deletes are kept in memory and
+// printed. As the SDK keeps its access token, the login is kept in the save folder and restored by Init.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Facebook.MiniJSON;
 
 namespace Facebook.Unity
@@ -72,7 +72,7 @@ namespace Facebook.Unity
         /// <summary>Reads users.json afresh (so deleted requests come back) and restores a kept login.</summary>
         public static void Init(InitDelegate onInitComplete = null)
         {
-            users = Json.Deserialize(File.ReadAllText(DataFile())) as Dictionary<string, object>;
+            users = Json.Deserialize(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "users.json"))) as Dictionary<string, object>;
             inbox = ((List<object>)users["appRequests"]).Cast<Dictionary<string, object>>().ToList();
             AccessToken.CurrentAccessToken = File.Exists(TokenFile()) ? new AccessToken(File.ReadAllText(TokenFile())) : null;
             IsInitialized = true;
@@ -154,6 +154,13 @@ namespace Facebook.Unity
             }
         }
 
+        /// <summary>The game server's address, as the game's ConfigManager finds it.</summary>
+        private static string Server()
+        {
+            string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            return string.IsNullOrEmpty(server) ? (string)((Dictionary<string, object>)Json.Deserialize(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Config/Network").text))["ServerURL"] : server;
+        }
+
         private static Dictionary<string, object> User() { return (Dictionary<string, object>)users["user"]; }
 
         private static Dictionary<string, object> Data(IEnumerable<object> items) { return new Dictionary<string, object> { { "data", items.ToList() } }; }
@@ -161,7 +168,7 @@ namespace Facebook.Unity
         /// <summary>A person as the Graph API gives one: the picture URL sits in picture.data.url.</summary>
         private static Dictionary<string, object> Person(Dictionary<string, object> p)
         {
-            Dictionary<string, object> picture = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", p["picture"] } } } };
+            Dictionary<string, object> picture = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", Server() + p["picture"] } } } };
             return new Dictionary<string, object> { { "id", p["id"] }, { "name", p["name"] }, { "picture", picture } };
         }
 
@@ -171,8 +178,6 @@ namespace Facebook.Unity
             Dictionary<string, object> from = new Dictionary<string, object> { { "id", sender["id"] }, { "name", sender["name"] } };
             return new Dictionary<string, object> { { "id", r["id"] }, { "from", from }, { "message", r["message"] }, { "data", r["data"] } };
         }
-
-        private static string DataFile([CallerFilePath] string source = "") { return Path.Combine(Path.GetDirectoryName(source), "users.json"); }
 
         private static string TokenFile() { return Path.Combine(UnityEngine.Application.persistentDataPath, "facebook_token"); }
     }

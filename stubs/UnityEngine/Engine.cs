@@ -148,7 +148,7 @@ namespace UnityEngine
         internal static void ChangeActivation(GameObject go, bool nowActive)
         {
             if (go.isAsset || cloning > 0) return;
-            foreach (GameObject g in go.transform.Walk(false).ToList())
+            foreach (GameObject g in go.transform.Walk(!nowActive).ToList())
                 foreach (var b in g.components.OfType<MonoBehaviour>().ToList())
                 {
                     if (nowActive && g.activeInHierarchy) Activate(b);

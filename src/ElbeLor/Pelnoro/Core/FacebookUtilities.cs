@@ -283,8 +283,8 @@ namespace ElbeLor.Pelnoro.Core
         }
 
         /// <summary>
-        /// Deletes a gift request and pays its coins; InboxDlg only flies coins worth nothing and
-        /// removes the message.
+        /// Deletes a gift request, drops its message (the inbox badge follows) and pays its coins;
+        /// InboxDlg only flies coins worth nothing and removes the row.
         /// </summary>
         public void DeleteRequest(string requestId)
         {
@@ -295,6 +295,8 @@ namespace ElbeLor.Pelnoro.Core
                     Debug.Log("Deleting request failed: " + result.Error);
                     return;
                 }
+                messages.Remove(messages.First(message => message.Value == requestId).Key);
+                MainSceneUIManager.Instance.CheckMessages();
                 UserData.Instance.GetService().Coin += GameConfig.Prices[GameConfig.SendGiftReward];
                 UserData.Instance.Save();
                 EventManager.Instance.TriggerEvent(Constants.UserDataChanged);
