@@ -60,7 +60,10 @@ public static class GameServer
         Console.WriteLine("[GameServer] stopped");
     }
 
-    /// <summary>Answers one request at a time until Stop closes the listener; a malformed one gets 400.</summary>
+    /// <summary>
+    /// Answers one request at a time until Stop closes the listener; a malformed one gets 400, one
+    /// whose connection was closed (by the client or by Stop) is dropped.
+    /// </summary>
     private static void Serve(object state)
     {
         HttpListener current = (HttpListener)state;
@@ -78,6 +81,10 @@ public static class GameServer
             try
             {
                 Answer(context);
+            }
+            catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException)
+            {
+                Console.WriteLine("[GameServer] " + context.Request.HttpMethod + " " + Shorten(context.Request.Url.PathAndQuery) + " -> dropped, " + e.Message);
             }
             catch (Exception e)
             {
