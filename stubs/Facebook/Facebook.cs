@@ -3,7 +3,8 @@
 // user, their friends, invitable friends and the app requests sent to them from the same file. The
 // file's picture paths are served by the game server the game uses (GAME_SERVER_URL, else
 // Config/Network's ServerURL). App requests the game sends or deletes are kept in memory and
-// printed. As the SDK keeps its access token, the login is kept in the save folder and restored by Init.
+// printed. As the SDK keeps its access token, the login is kept in the save folder and restored
+// by Init.
 using System;
 using System.Collections.Generic;
 using System.IO;
