@@ -24,7 +24,7 @@ namespace UnityEngine
         public static float fixedDeltaTime { get { return 0.02f; } }
     }
 
-    public enum KeyCode { None, Escape, Home, Menu }
+    public enum KeyCode { Escape, Home, Menu }
 
     public static class Input
     {
@@ -173,8 +173,6 @@ namespace UnityEngine
 
         public static void Log(object message) { if (!Quiet) Console.Error.WriteLine(message); }
 
-        public static void LogWarning(object message) { if (!Quiet) Console.Error.WriteLine("Warning: " + message); }
-
         public static void LogError(object message) { if (!Quiet) Console.Error.WriteLine("Error: " + message); }
     }
 
@@ -246,11 +244,9 @@ namespace UnityEngine
     {
         public Rect rect { get; private set; }
 
-        public Texture2D texture { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
+            return new Sprite { rect = rect, name = texture.name };
         }
     }
 
@@ -313,8 +309,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) { points[index] = position; }
-
-        public Vector3 GetPosition(int index) { return points[index]; }
     }
 
     public sealed class Animator : Behaviour
@@ -337,15 +331,10 @@ namespace UnityEngine
         /// <summary>The clip last heard, as a record of the stand-in (there is no sound device).</summary>
         public string lastPlayed;
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = clip != null;
             if (!mute && clip != null) lastPlayed = clip.name;
         }
-
-        public void Stop() { isPlaying = false; }
 
         public void PlayOneShot(AudioClip shot)
         {
