@@ -116,7 +116,7 @@ public static class Scenes
         var selectors = new List<GameObject>();
         for (int i = 0; i < count; i++)
         {
-            Child(pageView.content.gameObject, "Page" + (i + 1)).AddComponent<Image>();
+            Child(pageView.content.gameObject, "Page" + (i + 1));
             GameObject selector = Child(dialog, "Selector" + (i + 1));
             Child(selector, "Active");
             selectors.Add(selector);
@@ -202,12 +202,7 @@ public static class Scenes
             case "Prefabs/Game/Cell":
                 var cell = go.AddComponent<Cell>();
                 cell.cellBg = go;
-                go.AddComponent<Image>();
                 cell.letter = Child(go, "letter");
-                cell.letter.AddComponent<Image>();
-                break;
-            case "Prefabs/Game/Letter":
-                go.AddComponent<Image>();
                 break;
             default:
                 Type type = Engine.FindType(name);

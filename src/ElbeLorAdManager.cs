@@ -33,14 +33,6 @@ public class ElbeLorAdManager : MonoBehaviour
         MopubManager.Instance.PreloadAds();
     }
 
-    void OnDestroy()
-    {
-        MoPubManager.OnAdLoadedEvent -= OnBannerLoaded;
-        MoPubManager.OnInterstitialDismissedEvent -= OnInterstitialDismissed;
-        MoPubManager.OnRewardedVideoReceivedRewardEvent -= OnRewardedVideoReceivedReward;
-        MoPubManager.OnRewardedVideoClosedEvent -= OnRewardedVideoClosed;
-    }
-
     public bool IsShowBanner()
     {
         return !UserData.Instance.GetService().RemoveAdPurchased;

@@ -60,23 +60,11 @@ public class Purchaser : MonoBehaviour, IStoreListener
 
     public void BuyProduct(int index)
     {
-        if (storeController == null)
-        {
-            Debug.Log("store not initialized");
-            MaskDlg.Instance.Disable();
-            return;
-        }
         storeController.InitiatePurchase(storeController.products.WithID(items[index].productID));
     }
 
     public void RestorePurchases()
     {
-        if (storeExtensions == null)
-        {
-            Debug.Log("store not initialized");
-            MaskDlg.Instance.Disable();
-            return;
-        }
         storeExtensions.GetExtension<IAppleExtensions>().RestoreTransactions(result =>
         {
             Debug.Log("restore purchases finished: " + result);
@@ -88,11 +76,6 @@ public class Purchaser : MonoBehaviour, IStoreListener
     {
         storeController = controller;
         storeExtensions = extensions;
-    }
-
-    public void OnInitializeFailed(InitializationFailureReason error)
-    {
-        Debug.Log("store initialization failed: " + error);
     }
 
     /// <summary>
@@ -119,7 +102,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
         {
             // Sale type 0, the first-buy pack, is offered until bought; the sale then goes into its
             // cooldown, after which SuperSaleManager starts the next one.
-            if (index - ShopConfig.CoinNum.Length == 0)
+            if (index == ShopConfig.CoinNum.Length)
             {
                 data.FreshManSalePurchased = true;
             }

@@ -12,7 +12,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, InQuad, OutQuad, InOutQuad, OutCubic, OutBack, OutExpo }
+    public enum Ease { InQuad, OutQuad, InOutQuad, OutCubic, OutBack, OutExpo }
 
     public enum LoopType { Restart, Yoyo }
 
@@ -92,8 +92,6 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.Linear:
-                    return p;
                 case Ease.InQuad:
                     return p * p;
                 case Ease.InOutQuad:
@@ -111,32 +109,24 @@ namespace DG.Tweening
         }
     }
 
-    public abstract class Tweener : Tween
-    {
-        internal Tweener(object target, float duration) : base(target, duration) { }
-    }
-
     public static class DOTween
     {
         static List<Tween> tweens = new List<Tween>();
         static GameObject manager;
 
         // Kills the target's tweens; with complete, each first jumps to its end and completes.
-        public static int Kill(object target, bool complete = false)
+        public static void Kill(object target, bool complete = false)
         {
-            int count = 0;
             foreach (Tween tween in tweens.ToArray())
             {
                 if (tween.killed || !ReferenceEquals(tween.target, target))
                     continue;
-                count++;
                 if (complete)
                     tween.Complete();
                 else
                     tween.killed = true;
             }
             tweens.RemoveAll(tween => tween.killed);
-            return count;
         }
 
         internal static void Add(Tween tween)
@@ -198,7 +188,7 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
-            VectorTween(target, () => target.position, value => target.position = snapping ? Snap(value) : value, endValue, duration);
+            VectorTween(target, () => target.position, value => target.position = value, endValue, duration);
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform target, Vector3 endValue, float duration) =>
             VectorTween(target, () => target.localScale, value => target.localScale = value, endValue, duration);
@@ -230,8 +220,6 @@ namespace DG.Tweening
 
         static TweenerCore<Vector3, Vector3, VectorOptions> VectorTween(Transform target, Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration) =>
             new TweenerCore<Vector3, Vector3, VectorOptions>(target, getter, setter, endValue, duration, (from, to, t) => from + (to - from) * t);
-
-        static Vector3 Snap(Vector3 value) => new Vector3(MathF.Round(value.x), MathF.Round(value.y), MathF.Round(value.z));
     }
 }
 
@@ -239,7 +227,7 @@ namespace DG.Tweening.Core
 {
     // A tween of a T1 value read and written through getter and setter, from its value at start to
     // endValue.
-    public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct
+    public class TweenerCore<T1, T2, TPlugOptions> : Tween where TPlugOptions : struct
     {
         readonly Func<T1> getter;
         readonly Action<T1> setter;

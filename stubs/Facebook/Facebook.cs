@@ -2,9 +2,9 @@
 // local test user of users.json (shipped beside the program) at once; the Graph API answers that
 // user, their friends, invitable friends and the app requests sent to them from the same file. The
 // file's picture paths are served by the game server the game uses (GAME_SERVER_URL, else
-// Config/Network's ServerURL). App requests the game sends or deletes are kept in memory and
-// printed. As the SDK keeps its access token, the login is kept in the save folder and restored
-// by Init.
+// Config/Network's ServerURL). App requests the game sends are printed; those it deletes leave
+// the user's requests until the next Init. As the SDK keeps its access token, the login is kept in
+// the save folder and restored by Init.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,17 +13,12 @@ using Facebook.MiniJSON;
 
 namespace Facebook.Unity
 {
-    public delegate void InitDelegate();
-
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET, DELETE }
 
     public interface IResult
     {
-        /// <summary>Null on success.</summary>
-        string Error { get; }
-
         /// <summary>The answer as MiniJSON gives JSON: objects, List&lt;object&gt; arrays, strings.</summary>
         IDictionary<string, object> ResultDictionary { get; }
     }
@@ -39,8 +34,6 @@ namespace Facebook.Unity
 
     internal sealed class Result : ILoginResult, IGraphResult, IAppRequestResult
     {
-        public string Error { get; set; }
-
         public IDictionary<string, object> ResultDictionary { get; set; }
 
         public IEnumerable<string> To { get; set; }
@@ -61,34 +54,29 @@ namespace Facebook.Unity
         private static Dictionary<string, object> users;
         /// <summary>The app requests sent to the user that have not been deleted.</summary>
         private static List<Dictionary<string, object>> inbox;
-        private static int sentCount;
-
-        /// <summary>Every app request the game sent, one entry per recipient: the recipient's id and the request's data.</summary>
-        public static List<KeyValuePair<string, string>> SentRequests = new List<KeyValuePair<string, string>>();
 
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
         /// <summary>Reads users.json afresh (so deleted requests come back) and restores a kept login.</summary>
-        public static void Init(InitDelegate onInitComplete = null)
+        public static void Init()
         {
             users = Json.Deserialize(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "users.json"))) as Dictionary<string, object>;
             inbox = ((List<object>)users["appRequests"]).Cast<Dictionary<string, object>>().ToList();
             AccessToken.CurrentAccessToken = File.Exists(TokenFile()) ? new AccessToken(File.ReadAllText(TokenFile())) : null;
             IsInitialized = true;
             Console.WriteLine("[Facebook] initialized, logged in: " + IsLoggedIn);
-            if (onInitComplete != null) onInitComplete();
         }
 
         /// <summary>Logs the test user in at once; the login is never refused or cancelled.</summary>
-        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             string id = (string)User()["id"];
             File.WriteAllText(TokenFile(), id);
             AccessToken.CurrentAccessToken = new AccessToken(id);
-            Console.WriteLine("[Facebook] logged in " + id + " (" + User()["name"] + ") with " + string.Join(",", permissions ?? new string[0]));
-            if (callback != null) callback(new Result { ResultDictionary = new Dictionary<string, object> { { "user_id", id } } });
+            Console.WriteLine("[Facebook] logged in " + id + " (" + User()["name"] + ") with " + string.Join(",", permissions));
+            callback(new Result());
         }
 
         public static void LogOut()
@@ -100,24 +88,17 @@ namespace Facebook.Unity
 
         /// <summary>
         /// Answers "/me", "/me/friends", "/me/invitable_friends" and "/me/apprequests" (the fields
-        /// asked for are ignored: people come with id, name and picture, requests with id, from,
-        /// message and data) and DELETE "/{request id}".
+        /// asked for are ignored: people come with id, name and picture, requests with id and
+        /// from.id) and DELETE "/{request id}".
         /// </summary>
-        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
         {
             string path = query.Split('?')[0].Trim('/');
             Result result = new Result();
             if (method == HttpMethod.DELETE)
             {
-                if (inbox.RemoveAll(r => (string)r["id"] == path) > 0)
-                {
-                    Console.WriteLine("[Facebook] deleted app request " + path);
-                    result.ResultDictionary = new Dictionary<string, object> { { "success", true } };
-                }
-                else
-                {
-                    result.Error = "Unknown app request " + path;
-                }
+                inbox.RemoveAll(r => (string)r["id"] == path);
+                Console.WriteLine("[Facebook] deleted app request " + path);
             }
             else if (path == "me")
             {
@@ -134,25 +115,17 @@ namespace Facebook.Unity
             }
             else
             {
-                result.Error = "Unsupported query " + query;
+                throw new NotSupportedException("Unsupported query " + query);
             }
-            if (callback != null) callback(result);
+            callback(result);
         }
 
-        /// <summary>Sends a request to each id in to: recorded in SentRequests and printed.</summary>
-        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        /// <summary>Sends a request to each id in to: printed, and the callback's To lists them.</summary>
+        public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
         {
-            List<string> recipients = to == null ? new List<string>() : to.ToList();
-            string requestId = "sent-" + (++sentCount);
-            foreach (string id in recipients)
-            {
-                SentRequests.Add(new KeyValuePair<string, string>(id, data));
-            }
-            Console.WriteLine("[Facebook] app request " + requestId + " \"" + title + ": " + message + "\" (" + data + ") to " + string.Join(", ", recipients));
-            if (callback != null)
-            {
-                callback(new Result { ResultDictionary = new Dictionary<string, object> { { "request", requestId } }, To = recipients });
-            }
+            List<string> recipients = to.ToList();
+            Console.WriteLine("[Facebook] app request \"" + title + ": " + message + "\" (" + data + ") to " + string.Join(", ", recipients));
+            callback(new Result { To = recipients });
         }
 
         /// <summary>The game server's address, as the game's ConfigManager finds it.</summary>
@@ -175,9 +148,7 @@ namespace Facebook.Unity
 
         private static object Request(Dictionary<string, object> r)
         {
-            Dictionary<string, object> sender = ((List<object>)users["friends"]).Cast<Dictionary<string, object>>().First(f => (string)f["id"] == (string)r["from"]);
-            Dictionary<string, object> from = new Dictionary<string, object> { { "id", sender["id"] }, { "name", sender["name"] } };
-            return new Dictionary<string, object> { { "id", r["id"] }, { "from", from }, { "message", r["message"] }, { "data", r["data"] } };
+            return new Dictionary<string, object> { { "id", r["id"] }, { "from", new Dictionary<string, object> { { "id", r["from"] } } } };
         }
 
         private static string TokenFile() { return Path.Combine(UnityEngine.Application.persistentDataPath, "facebook_token"); }

@@ -12,7 +12,7 @@ using System.Threading;
 
 /// <summary>
 /// Endpoints (all GET, answers in plain text unless said otherwise):
-/// /version gives "version#force#text"; /level?level=N counts an entry to level N;
+/// /version gives "version#force#text"; /level?level=N (an entry to level N) is only printed;
 /// /save?id=&amp;level=&amp;data= keeps a cloud save (the game's encrypted save in base64) and level;
 /// /load?id= gives the save back, or nothing; /submitlevel?id=&amp;level= keeps a level;
 /// /levels?ids=a,b gives the known levels as a JSON object; /picture gives a small PNG.
@@ -27,8 +27,7 @@ public static class GameServer
     private static HttpListener listener;
     private static ServerSettings settings;
     private static readonly Dictionary<string, string> saves = new Dictionary<string, string>();
-    private static readonly Dictionary<string, int> levels = new Dictionary<string, int>();
-    private static readonly Dictionary<int, int> levelEntries = new Dictionary<int, int>();
+    private static Dictionary<string, int> levels;
 
     public static void Main()
     {
@@ -41,12 +40,7 @@ public static class GameServer
     {
         settings = ServerSettings.Load();
         saves.Clear();
-        levelEntries.Clear();
-        levels.Clear();
-        foreach (KeyValuePair<string, int> level in settings.Levels)
-        {
-            levels[level.Key] = level.Value;
-        }
+        levels = new Dictionary<string, int>(settings.Levels);
         listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
@@ -100,7 +94,6 @@ public static class GameServer
         HttpListenerRequest request = context.Request;
         string id = request.QueryString["id"];
         string answer = "success";
-        string note = string.Empty;
         byte[] body = null;
         switch (request.Url.AbsolutePath)
         {
@@ -108,9 +101,6 @@ public static class GameServer
                 answer = settings.Version + "#" + settings.Force + "#" + settings.Text;
                 break;
             case "/level":
-                int level = int.Parse(request.QueryString["level"]);
-                levelEntries[level] = levelEntries.GetValueOrDefault(level) + 1;
-                note = " (" + levelEntries[level] + " entries to level " + level + ")";
                 break;
             case "/save":
                 saves[id] = request.QueryString["data"];
@@ -138,7 +128,7 @@ public static class GameServer
         body = body ?? Encoding.UTF8.GetBytes(answer);
         context.Response.OutputStream.Write(body, 0, body.Length);
         context.Response.Close();
-        Console.WriteLine("[GameServer] " + request.HttpMethod + " " + Shorten(request.Url.PathAndQuery) + " -> " + context.Response.StatusCode + " " + Shorten(answer) + note);
+        Console.WriteLine("[GameServer] " + request.HttpMethod + " " + Shorten(request.Url.PathAndQuery) + " -> " + context.Response.StatusCode + " " + Shorten(answer));
     }
 
     /// <summary>Long texts (cloud saves) are printed by their start and length.</summary>

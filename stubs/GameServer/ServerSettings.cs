@@ -10,23 +10,19 @@ using System.Text.Json;
 /// </summary>
 public class ServerSettings
 {
-    public int Port { get; set; } = 8787;
+    public int Port { get; set; }
 
-    public int Version { get; set; } = 12;
+    public int Version { get; set; }
 
     public int Force { get; set; }
 
-    public string Text { get; set; } = string.Empty;
+    public string Text { get; set; }
 
     public Dictionary<string, int> Levels { get; set; } = new Dictionary<string, int>();
 
     public static ServerSettings Load()
     {
         string path = Path.Combine(AppContext.BaseDirectory, "server.json");
-        if (!File.Exists(path))
-        {
-            return new ServerSettings();
-        }
         return JsonSerializer.Deserialize<ServerSettings>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
     }
 }

@@ -64,13 +64,10 @@ public class MoPubAndroid : MoPubBase
     /// <summary>Shows a loaded interstitial, which is used up; it is dismissed on the next frame.</summary>
     public static void ShowInterstitialAd(string adUnitId)
     {
-        if (!loadedAds.Remove(adUnitId))
+        if (Show("interstitial", adUnitId))
         {
-            Console.WriteLine("[MoPub] interstitial " + adUnitId + " not loaded");
-            return;
+            MoPubManager.EmitInterstitialDismissed(adUnitId);
         }
-        Console.WriteLine("[MoPub] interstitial " + adUnitId + " shown");
-        MoPubManager.EmitInterstitialDismissed(adUnitId);
     }
 
     public static void RequestRewardedVideo(string adUnitId)
@@ -87,13 +84,18 @@ public class MoPubAndroid : MoPubBase
     /// <summary>Plays a loaded rewarded video, which is used up; on the next frame it rewards and closes.</summary>
     public static void ShowRewardedVideo(string adUnitId)
     {
-        if (!loadedAds.Remove(adUnitId))
+        if (Show("rewarded video", adUnitId))
         {
-            Console.WriteLine("[MoPub] rewarded video " + adUnitId + " not loaded");
-            return;
+            MoPubManager.EmitRewardedVideoWatched(adUnitId);
         }
-        Console.WriteLine("[MoPub] rewarded video " + adUnitId + " shown");
-        MoPubManager.EmitRewardedVideoWatched(adUnitId);
+    }
+
+    /// <summary>Uses up the loaded ad and prints its show; false when none was loaded.</summary>
+    private static bool Show(string kind, string adUnitId)
+    {
+        bool loaded = loadedAds.Remove(adUnitId);
+        Console.WriteLine("[MoPub] " + kind + " " + adUnitId + (loaded ? " shown" : " not loaded"));
+        return loaded;
     }
 }
 

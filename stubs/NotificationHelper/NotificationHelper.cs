@@ -1,5 +1,5 @@
 // Stand-in for the Android local-notification plug-in: a device service, so it keeps the schedule
-// (id, fire time, title, message) in a list a test can read and prints each change.
+// (id, fire time) in a list a test can read and prints each change.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,8 +10,6 @@ public static class NotificationHelper
     {
         public int id;
         public DateTime fireTime;
-        public string title;
-        public string message;
     }
 
     /// <summary>The notifications now scheduled; sending an id again replaces its entry.</summary>
@@ -20,7 +18,7 @@ public static class NotificationHelper
     public static void SendNotification(int id, TimeSpan delay, string title, string message, Color32 bgColor, bool sound, bool vibrate, bool lights, string bigIcon)
     {
         Scheduled.RemoveAll(n => n.id == id);
-        Notification notification = new Notification { id = id, fireTime = DateTime.Now + delay, title = title, message = message };
+        Notification notification = new Notification { id = id, fireTime = DateTime.Now + delay };
         Scheduled.Add(notification);
         Console.WriteLine("[NotificationHelper] scheduled " + id + " at " + notification.fireTime.ToString("yyyy-MM-dd HH:mm") + ": " + title + " - " + message);
     }

@@ -36,15 +36,12 @@ namespace UnityEngine
         public static readonly List<Exception> Exceptions = new List<Exception>();
         internal static string pendingScene;
 
-        /// <summary>Clears the player: all objects, timers, input and state, as a new process.</summary>
+        /// <summary>Clears the player loop: all objects, timers and time (the player resets the other statics).</summary>
         public static void Reset()
         {
             roots.Clear(); behaviours.Clear(); invokes.Clear(); routines.Clear(); destroyQueue.Clear();
             prefabs.Clear(); operations.Clear(); Exceptions.Clear(); Scenes.Clear();
             frame = 0; fixedStep = 0; time = 0f; pendingScene = null; buildingAssets = 0; cloning = 0;
-            SceneManager.Reset();
-            Input.Reset();
-            Application.Reset();
             Random.InitState(12345);
         }
 
@@ -56,7 +53,6 @@ namespace UnityEngine
         public static void Frame()
         {
             frame++;
-            float before = time;
             time = frame * FrameTime;
             while ((fixedStep + 1) * Time.fixedDeltaTime <= time + 1e-6f)
             {
@@ -76,7 +72,7 @@ namespace UnityEngine
                 CallByName(inv.owner, inv.method, null, false);
             }
             Resume(r => (r.kind == Wait.Frame && r.waitFrame < frame) || (r.kind == Wait.Time && r.until <= time + 1e-6f)
-                || (r.kind == Wait.Operation && r.operation.isDone) || (r.kind == Wait.Routine && r.other.done));
+                || (r.kind == Wait.Operation && r.operation.isDone));
             foreach (var op in operations.ToList()) op.Step();
             if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadSceneNow(s); }
             foreach (var d in destroyQueue.ToList())
@@ -312,45 +308,35 @@ namespace UnityEngine
 
         // ------------------------------------------------------------------ coroutines
 
-        private enum Wait { Frame, Time, Fixed, Operation, Routine }
+        private enum Wait { Frame, Time, Fixed, Operation }
 
         private class Routine
         {
             public MonoBehaviour owner;
             public Stack<IEnumerator> stack = new Stack<IEnumerator>();
-            public Coroutine handle;
             public Wait kind;
             public int waitFrame, waitStep;
             public float until;
             public AsyncOperation operation;
-            public Coroutine other;
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var handle = new Coroutine();
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
-                handle.done = true;
-                return handle;
+                return new Coroutine();
             }
-            var r = new Routine { owner = owner, handle = handle };
+            var r = new Routine { owner = owner };
             r.stack.Push(routine);
             routines.Add(r);
             Step(r);
-            return handle;
+            return new Coroutine();
         }
 
         internal static void StopCoroutines(MonoBehaviour b)
         {
-            foreach (var r in routines.Where(r => r.owner == (object)b).ToList()) Finish(r);
-        }
-
-        private static void Finish(Routine r)
-        {
-            routines.Remove(r);
-            r.handle.done = true;
+            routines.RemoveAll(r => r.owner == (object)b);
         }
 
         private static void Resume(Func<Routine, bool> ready)
@@ -363,16 +349,16 @@ namespace UnityEngine
         {
             while (true)
             {
-                if (Object.IsNull(r.owner)) { Finish(r); return; }
+                if (Object.IsNull(r.owner)) { routines.Remove(r); return; }
                 IEnumerator top = r.stack.Peek();
                 bool moved;
                 try { moved = top.MoveNext(); }
-                catch (Exception e) { Report(e); Finish(r); return; }
+                catch (Exception e) { Report(e); routines.Remove(r); return; }
                 if (!routines.Contains(r)) return;
                 if (!moved)
                 {
                     r.stack.Pop();
-                    if (r.stack.Count == 0) { Finish(r); return; }
+                    if (r.stack.Count == 0) { routines.Remove(r); return; }
                     continue;
                 }
                 object y = top.Current;
@@ -380,7 +366,6 @@ namespace UnityEngine
                 if (y is WaitForSeconds w) { r.kind = Wait.Time; r.until = time + w.seconds; }
                 else if (y is WaitForFixedUpdate) { r.kind = Wait.Fixed; r.waitStep = fixedStep; }
                 else if (y is AsyncOperation op) { r.kind = Wait.Operation; r.operation = op; }
-                else if (y is Coroutine c) { r.kind = Wait.Routine; r.other = c; }
                 else { r.kind = Wait.Frame; r.waitFrame = frame; }
                 return;
             }
@@ -388,7 +373,7 @@ namespace UnityEngine
 
         // ------------------------------------------------------------------ Instantiate
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
@@ -401,7 +386,7 @@ namespace UnityEngine
                 copy.name = source.name + "(Clone)";
                 foreach (var pair in map.ToList())
                     if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
-                if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
+                if (parent != null) copy.transform.SetParent(parent, false);
             }
             finally { cloning--; }
             if (copy.activeInHierarchy) ChangeActivation(copy, true);
@@ -479,7 +464,7 @@ namespace UnityEngine
             if (index < 0) throw new ArgumentException("Scene '" + name + "' is not in the build settings.");
             foreach (GameObject root in roots.ToList())
                 if (!root.keptAcrossScenes) DestroyNow(root);
-            SceneManager.SetActive(new Scene(name, index));
+            SceneManager.SetActive(new Scene(name));
             Scenes[index].Value();
             SceneManager.RaiseLoaded();
         }
@@ -500,10 +485,7 @@ namespace UnityEngine
 
     public class YieldInstruction { }
 
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal bool done;
-    }
+    public sealed class Coroutine : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
@@ -516,7 +498,6 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        private bool allow = true;
         internal Action onActivate;
         internal Func<bool> finished;
 
@@ -524,19 +505,19 @@ namespace UnityEngine
 
         public float progress { get; internal set; }
 
-        public bool allowSceneActivation { get { return allow; } set { allow = value; } }
+        public bool allowSceneActivation { get; set; } = true;
 
         /// <summary>Scene loads climb to 0.9 over a few frames and wait there for activation.</summary>
         internal void Step()
         {
-            if (isDone) { Engine.operations.Remove(this); return; }
-            if (finished != null)
+            if (finished == null && progress < 0.9f) progress = Mathf.Min(0.9f, progress + 0.3f);
+            else if (finished != null ? finished() : allowSceneActivation)
             {
-                if (finished()) { progress = 1f; isDone = true; Engine.operations.Remove(this); }
-                return;
+                onActivate?.Invoke();
+                progress = 1f;
+                isDone = true;
+                Engine.operations.Remove(this);
             }
-            if (progress < 0.9f) progress = Mathf.Min(0.9f, progress + 0.3f);
-            else if (allow) { onActivate(); progress = 1f; isDone = true; Engine.operations.Remove(this); }
         }
     }
 }

@@ -31,8 +31,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
 
-        public void RemoveAllListeners() { listeners.Clear(); }
-
         public void Invoke(T0 arg)
         {
             foreach (UnityAction<T0> a in listeners.ToArray()) a(arg);

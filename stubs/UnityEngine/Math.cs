@@ -55,10 +55,6 @@ namespace UnityEngine
 
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 
-        public static Vector3 operator *(float d, Vector3 a) { return a * d; }
-
-        public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-
         public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).magnitude < 1e-5f; }
 
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
@@ -148,7 +144,6 @@ namespace UnityEngine
 
         private static byte ToByte(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
 
-        public override string ToString() { return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")"; }
     }
 
     public struct Color32
@@ -176,8 +171,6 @@ namespace UnityEngine
         public static float Abs(float f) { return Math.Abs(f); }
 
         public static float Min(float a, float b) { return Math.Min(a, b); }
-
-        public static float Max(float a, float b) { return Math.Max(a, b); }
 
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 

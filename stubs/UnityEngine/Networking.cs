@@ -36,13 +36,9 @@ namespace UnityEngine.Networking
 
         public string error { get; private set; }
 
-        public DownloadHandler downloadHandler { get; private set; }
+        public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
-        public bool isDone { get; private set; }
-
-        protected UnityWebRequest(string url, DownloadHandler handler) { this.url = url; downloadHandler = handler; }
-
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, new DownloadHandler()); }
+        public static UnityWebRequest Get(string uri) { return new UnityWebRequest { url = uri }; }
 
         public AsyncOperation SendWebRequest()
         {
@@ -68,7 +64,6 @@ namespace UnityEngine.Networking
                 error = e.Message;
                 downloadHandler.data = new byte[0];
             }
-            isDone = true;
         }
     }
 

@@ -40,17 +40,17 @@ namespace UnityEngine
 
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, false); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, false); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
 
-        public static Object Instantiate(Object original) { return Engine.Clone(original, null, false); }
+        public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
 
-        public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent, false); }
+        public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent); }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            Object copy = Engine.Clone(original, null, false);
+            Object copy = Engine.Clone(original, null);
             Transform t = copy is GameObject g ? g.transform : ((Component)copy).transform;
             t.position = position;
             t.rotation = rotation;
@@ -200,8 +200,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-
         public Component GetComponent(string type) { return gameObject.GetComponent(type); }
 
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
@@ -254,7 +252,7 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
         public Quaternion localRotation = Quaternion.identity;
 
-        public Transform parent { get { return parentTransform; } set { SetParent(value); } }
+        public Transform parent { get { return parentTransform; } }
 
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 

@@ -30,7 +30,7 @@ namespace UnityEngine
     {
         private static bool held, wasHeld;
         private static Vector3 pointer;
-        private static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        private static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
         public static bool multiTouchEnabled { get; set; }
 
@@ -53,8 +53,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { keys.Add(key); }
 
         internal static void EndFrame() { wasHeld = held; keys.Clear(); }
-
-        internal static void Reset() { held = wasHeld = false; keys.Clear(); pointer = Vector3.zero; }
     }
 
     public struct Resolution
@@ -121,7 +119,7 @@ namespace UnityEngine
     {
         internal static bool quitRequested;
         /// <summary>The URLs the game asked the system to open, as a record of the player.</summary>
-        public static readonly List<string> OpenedURLs = new List<string>();
+        public static List<string> OpenedURLs = new List<string>();
 
         /// <summary>The save folder: the GAME_SAVE_DIR environment variable, else one under the home folder.</summary>
         public static string persistentDataPath
@@ -155,8 +153,6 @@ namespace UnityEngine
             quitRequested = true;
             Console.WriteLine("[Quit]");
         }
-
-        internal static void Reset() { quitRequested = false; OpenedURLs.Clear(); }
     }
 
     public static class SystemInfo
@@ -259,7 +255,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        private static readonly string[] TextExtensions = { ".json", ".txt", ".bytes", ".csv", ".xml" };
+        private static readonly string[] TextExtensions = { ".json", ".txt" };
 
         public static Object Load(string path) { return LoadText(path) ?? (Object)Engine.Prefab(path); }
 
@@ -314,14 +310,13 @@ namespace UnityEngine
     public sealed class Animator : Behaviour
     {
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        /// <summary>The triggers set so far, in order, as a record of the stand-in.</summary>
-        public readonly List<string> triggers = new List<string>();
 
         public void SetBool(string name, bool value) { bools[name] = value; }
 
         public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
 
-        public void SetTrigger(string name) { triggers.Add(name); }
+        /// <summary>There is no state machine to consume it, so a trigger stays set.</summary>
+        public void SetTrigger(string name) { bools[name] = true; }
     }
 
     public sealed class AudioSource : Behaviour

@@ -10,11 +10,9 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        public Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+        public Scene(string name) { this.name = name; }
 
         public string name { get; }
-
-        public int buildIndex { get; }
     }
 
     public static class SceneManager
@@ -38,11 +36,5 @@ namespace UnityEngine.SceneManagement
         internal static void SetActive(Scene scene) { active = scene; }
 
         internal static void RaiseLoaded() { sceneLoaded?.Invoke(active, LoadSceneMode.Single); }
-
-        internal static void Reset()
-        {
-            active = default(Scene);
-            sceneLoaded = null;
-        }
     }
 }

@@ -16,7 +16,6 @@ public class iTween : MonoBehaviour
 
     Method method;
     Hashtable args;             // lower-case keys, int and double values turned to float
-    string tweenName;
     float time, delay, waited, elapsed;
     EaseType? ease;             // none given: the plug-in's default, an exponential ease-out
     LoopType loopType;
@@ -65,8 +64,6 @@ public class iTween : MonoBehaviour
             tween.Kill();
     }
 
-    public override string ToString() => "iTween " + method + (tweenName != null ? " '" + tweenName + "'" : "");
-
     static void Launch(GameObject target, Method method, Hashtable args)
     {
         var tween = target.AddComponent<iTween>();
@@ -77,7 +74,6 @@ public class iTween : MonoBehaviour
             object value = entry.Value is int || entry.Value is double ? Convert.ToSingle(entry.Value) : entry.Value;
             tween.args[entry.Key.ToString().ToLowerInvariant()] = value;
         }
-        tween.tweenName = tween.args["name"] as string;
         tween.time = tween.Float("time", 1f);
         tween.delay = tween.Float("delay", 0f);
         tween.ease = tween.args["easetype"] as EaseType?;
@@ -150,7 +146,7 @@ public class iTween : MonoBehaviour
                 to = from + Target("amount", Vector3.zero);
                 break;
             case Method.RotateTo:
-                from = isLocal ? transform.localEulerAngles : transform.eulerAngles;
+                from = transform.eulerAngles;
                 to = Target("rotation", from);
                 break;
             case Method.RotateBy:
@@ -190,10 +186,7 @@ public class iTween : MonoBehaviour
                     transform.position = value;
                 break;
             case Method.RotateTo:
-                if (isLocal)
-                    transform.localEulerAngles = value;
-                else
-                    transform.eulerAngles = value;
+                transform.eulerAngles = value;
                 break;
             case Method.RotateBy:
                 transform.localRotation = startRotation * Quaternion.Euler(value);

@@ -1,8 +1,6 @@
-using System;
 using System.Linq;
 using ElbeLor.Pelnoro.Core;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -10,19 +8,6 @@ using Xunit;
 /// </summary>
 public class AchievementTests
 {
-    /// <summary>A player past the first start, on the menu, with the data arranged and saved.</summary>
-    private static string Menu(Action<UserDataStruct> arrange)
-    {
-        string save = Harness.NewSaveFolder();
-        Harness.Start(save);
-        Player.Quit();
-        arrange(Harness.Data);
-        UserData.Instance.Save();
-        Harness.Start(save);
-        Assert.Equal("MainScene", Harness.Scene);
-        return save;
-    }
-
     private static AudioSource[] Sources()
     {
         return AudioManager.Instance.GetComponents<AudioSource>();
@@ -36,7 +21,7 @@ public class AchievementTests
     [Fact]
     public void PlayingRaisesTheCounters()
     {
-        Menu(d => { d.Level = 6; d.CurrentLevel = 6; d.TutorialProgress = 7; });
+        Harness.StartAtMenu(d => { d.Level = 6; d.CurrentLevel = 6; d.TutorialProgress = 7; });
         Player.Call("MainSceneUIManager.PlayBtnClicked");
         Player.Wait(3);
         Player.Swipe("PIT");
@@ -48,7 +33,7 @@ public class AchievementTests
     [Fact]
     public void DialogListsSortedTiersAndAClaimPaysAndMovesTheChainOn()
     {
-        string save = Menu(d => { d.HintUsed = 1; d.WordsFound = 5; });
+        string save = Harness.StartAtMenu(d => { d.HintUsed = 1; d.WordsFound = 5; });
         Assert.True(RedDot());
         Player.Call("MainSceneUIManager.BtnAchievementClicked");
         Transform area = Player.Find("AchievementDlg/slideArea").transform;
@@ -73,8 +58,8 @@ public class AchievementTests
     [Fact]
     public void ReachedNextTierRefillsTheRowAndTheLastTierEndsTheChain()
     {
-        Menu(d => d.FriendsInvited = 5);
-        Assert.Equal(1, AchievementManager.Instance.CheckAchievement());
+        Harness.StartAtMenu(d => d.FriendsInvited = 5);
+        Assert.True(RedDot());
         Player.Call("MainSceneUIManager.BtnAchievementClicked");
         Player.Tap("AchievementDlg/slideArea/801/Body/Reward");
         Player.Wait(2);
@@ -85,14 +70,14 @@ public class AchievementTests
         Player.Wait(2);
         Assert.Equal(0f, Player.Find("AchievementDlg/slideArea/802").GetComponent<RectTransform>().sizeDelta.y);
         Assert.DoesNotContain(AchievementManager.Instance.CurrentAchievementInfos.Values, i => i["TYPE"] == "8");
-        Assert.Equal(0, AchievementManager.Instance.CheckAchievement());
+        Assert.False(RedDot());
         Assert.Equal(240, Harness.Data.Coin);
     }
 
     [Fact]
     public void OlderCountsAreCarriedOverOnce()
     {
-        string save = Menu(d => { d.GetUpdatedUsersAchievement = false; d.AchievementData["2"] = 3; });
+        string save = Harness.StartAtMenu(d => { d.GetUpdatedUsersAchievement = false; d.AchievementData["2"] = 3; });
         Assert.Equal(3, Harness.Data.HintUsed);
         Assert.True(Harness.Data.GetUpdatedUsersAchievement);
         Player.Quit();
@@ -103,7 +88,7 @@ public class AchievementTests
     [Fact]
     public void SoundAndMusicSwitchesOfBothDialogsSurviveARestart()
     {
-        string save = Menu(d => { });
+        string save = Harness.StartAtMenu(d => { });
         Player.Call("MainSceneUIManager.BtnSettingClicked");
         Player.Call("MainSettingDlg.BtnSoundClicked");
         Player.Call("MainSettingDlg.BtnMusicClicked");
@@ -132,7 +117,7 @@ public class AchievementTests
     [Fact]
     public void NotificationSwitchClearsOrSchedulesTheReminders()
     {
-        string save = Menu(d => { });
+        string save = Harness.StartAtMenu(d => { });
         Player.Call("MainSceneUIManager.BtnSettingClicked");
         Player.Call("MainSettingDlg.BtnNotificationClicked");
         Assert.False(Harness.Data.NotificationEnabled);
@@ -149,7 +134,7 @@ public class AchievementTests
     [Fact]
     public void PauseSavesAndSchedulesResumeClearsQuitSaves()
     {
-        string save = Menu(d => d.LastQuitTime = 0);
+        string save = Harness.StartAtMenu(d => d.LastQuitTime = 0);
         Harness.Data.Coin = 321;
         Player.Execute("pause");
         Assert.NotEqual(0, Harness.Data.LastQuitTime);

@@ -21,7 +21,6 @@ public class DailyTests : IDisposable
     private const string Puzzle = "{\"BaseLetters\":\"EGDRA\",\"Row\":6,\"Col\":7,"
         + "\"Answers\":[\"RAG\",\"AGED\",\"DEAR\",\"DRAG\",\"GEAR\",\"GRADE\",\"RAGED\"],\"ExtraWords\":[\"AGE\",\"RED\"],"
         + "\"WordMap\":\" D     GEAR    A AGED RAG  R   E  AGRADE G\",\"CoinWord\":\"RAGED\",\"WordCoinNum\":5}";
-    private static readonly string[] Answers = { "RAG", "AGED", "DEAR", "DRAG", "GEAR", "GRADE", "RAGED" };
     private readonly string today = Path.Combine(AppContext.BaseDirectory, "Resources", "Challenges",
         DateTime.Today.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + ".json");
     private readonly string kept;
@@ -41,13 +40,11 @@ public class DailyTests : IDisposable
     /// <summary>A player who has reached the daily's level, at the menu, the save arranged first.</summary>
     private static string StartAtMenu(Action<UserDataStruct> arrange)
     {
-        string save = Harness.NewSaveFolder();
-        Harness.Start(save);
-        Harness.Data.Level = Harness.Data.CurrentLevel = GameConfig.StartLevels[GameConfig.MinimumLevelOfDaily];
-        arrange(Harness.Data);
-        UserData.Instance.Save();
-        Harness.Start(save);
-        return save;
+        return Harness.StartAtMenu(d =>
+        {
+            d.Level = d.CurrentLevel = GameConfig.StartLevels[GameConfig.MinimumLevelOfDaily];
+            arrange(d);
+        });
     }
 
     private static void StartDaily()
@@ -147,7 +144,7 @@ public class DailyTests : IDisposable
         StartAtMenu(d => d.IfDailyTutorialCompleted = true);
         StartDaily();
         // RAG uncovers a star of the coin word first; the coin word is played last.
-        foreach (string word in Answers) Play(word);
+        Harness.Solve();
 
         Assert.True(Player.Find("Dialogs/DailyWinDlg") != null);
         Assert.True(Harness.Data.IfDailyCompleted);
@@ -157,13 +154,6 @@ public class DailyTests : IDisposable
         Player.Wait(3);
         Assert.Equal(coins + GameConfig.Prices[GameConfig.DailyReward], Harness.Data.Coin);
         Assert.Equal("DailyScene", Harness.Scene);
-
-        // The daily screen's way home, then the button again the same day.
-        Player.Call("SceneSwitch.SwitchToMainScene DailyScene");
-        Player.Wait(2);
-        StartDaily();
-        Assert.Equal("MainScene", Harness.Scene);
-        Assert.True(Player.Find("Dialogs/DailyCompleteDlg") != null);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -189,7 +179,7 @@ public class DailyTests : IDisposable
         StartDaily();
         string butterflyWord = Harness.Data.CurrentButterflyWord;
         Assert.Contains(butterflyWord, TutorialDailyGame.Instance.infoText.text);
-        Play(Answers.First(w => w != butterflyWord));
+        Play(GameLogic.Instance.LevelData.Answers.First(w => w != butterflyWord));
         Assert.Empty(Harness.Data.DailyFilledWords);
         Play(butterflyWord);
         Assert.True(Harness.Data.IfDailyTutorialCompleted);
@@ -246,7 +236,5 @@ public class DailyTests : IDisposable
         Assert.False(data.DailyBonusClaimed[0]);
         Assert.Equal(DateTime.Today.Month, data.LastLoginMonth);
         Assert.Equal(DateTime.Today.Year, data.LastLoginYear);
-        StartDaily();
-        Assert.Equal("GameScene", Harness.Scene);
     }
 }

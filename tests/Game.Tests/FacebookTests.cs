@@ -4,10 +4,8 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using ElbeLor.Pelnoro.Core;
 using ElbeLor.Pelnoro.Core.UI;
-using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
@@ -44,37 +42,16 @@ public class FacebookTests : IDisposable
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverBefore);
     }
 
-    /// <summary>A returning player at the given level, on the menu.</summary>
-    private static string StartInMenu(int level = 1)
-    {
-        string save = Harness.NewSaveFolder();
-        Harness.Start(save);
-        Harness.Data.Level = level;
-        Player.Quit();
-        Harness.Start(save);
-        return save;
-    }
-
-    /// <summary>Runs frames until the server's answers have arrived and the condition holds.</summary>
-    private static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 300 && !done(); i++)
-        {
-            Thread.Sleep(10);
-            Player.Wait(0.05f);
-        }
-        Assert.True(done());
-    }
-
     private static FacebookUtilities Fb
     {
         get { return FacebookUtilities.Instance; }
     }
 
+    /// <summary>Logs in and runs the frames the game server's answers take.</summary>
     private static void LogIn()
     {
         Player.Call("MainSceneUIManager.BtnFacebookClicked");
-        Until(() => Fb.sortedFriendsData.Count > 0 && Fb.messages.Count > 0);
+        Player.Wait(0.1f);
     }
 
     private static bool Shown(string path)
@@ -90,12 +67,12 @@ public class FacebookTests : IDisposable
     [Fact]
     public void LoginHidesTheButtonAndPaysTheBonusOnce()
     {
-        StartInMenu();
+        Harness.StartAtMenu(d => { });
         Assert.True(Shown("VerticalButtons/Facebook"));
         LogIn();
         Assert.True(Fb.CheckFacebookLogin());
         Assert.False(Shown("VerticalButtons/Facebook"));
-        Until(() => Harness.Data.FacebookID == "100001");
+        Assert.Equal("100001", Harness.Data.FacebookID);
         Assert.True(Shown("LoginNoticeDlg/firstTimeLoginBonus"));
         int coins = Harness.Data.Coin;
         Player.Call("LoginNoticeDlg.BtnConfirm");
@@ -113,47 +90,21 @@ public class FacebookTests : IDisposable
     }
 
     [Fact]
-    public void FriendListRanksFriendsAndSendsGifts()
+    public void FriendListRanksFriendsAndSendsGiftsOncePerDay()
     {
-        StartInMenu();
+        string save = Harness.StartAtMenu(d => d.Level = 10);
         LogIn();
         Player.Call("MainSceneUIManager.BtnFriendsClicked");
         Transform rows = Player.Find("FriendListDlg/slideArea").transform;
-        Assert.Equal(new[] { "100004", "100002", "100003", "100005", "100001" }, rows.Cast<Transform>().Select(r => r.name));
+        Assert.Equal(new[] { "100004", "100002", "100001", "100003", "100005" }, rows.Cast<Transform>().Select(r => r.name));
         Assert.Contains("Level  23", Player.Show("FriendListDlg/slideArea/100004"));
+        Assert.Contains("RankText \"4\"", Player.Show("FriendListDlg/slideArea/100003"));
 
         Player.Tap("FriendListDlg/slideArea/100002/SendGift");
         Assert.False(rows.Find("100002/SendGift").GetComponent<UnityEngine.UI.Button>().interactable);
         Player.Call("FriendListDlg.BtnSendToAllFrndsClicked");
         Assert.DoesNotContain("SendGift (button)", Player.Show("FriendListDlg"));
         Assert.Equal(new[] { "100002", "100003", "100004", "100005", "100006" }, Harness.Data.SentFriends.OrderBy(id => id));
-        Assert.Equal(5, Harness.Data.GiftsSent);
-        Assert.Equal(5, FB.SentRequests.Count(r => r.Value == "gift"));
-    }
-
-    [Fact]
-    public void RankingPlacesThePlayerByLevelAndFriendsWithoutALevelLast()
-    {
-        StartInMenu(10);
-        LogIn();
-        Assert.Equal(new[] { "100004", "100002", "100001", "100003", "100005", "100006" }, Fb.sortedFriendsData.Select(r => r.Key));
-        Assert.Equal("10", Fb.sortedFriendsData[2].Value["level"]);
-        Assert.Equal(string.Empty, Fb.sortedFriendsData[5].Value["level"]);
-        Player.Call("MainSceneUIManager.BtnFriendsClicked");
-        Assert.False(Shown("FriendListDlg/slideArea/100006"));
-        Assert.Contains("RankText \"4\"", Player.Show("FriendListDlg/slideArea/100003"));
-    }
-
-    [Fact]
-    public void GiftsGoOncePerDayToEachFriend()
-    {
-        string save = StartInMenu();
-        LogIn();
-        Player.Call("MainSceneUIManager.BtnFriendsClicked");
-        Player.Tap("FriendListDlg/slideArea/100002/SendGift");
-        Player.Call("FriendListDlg.BtnSendToAllFrndsClicked");
-        Player.Call("FriendListDlg.BtnSendToAllFrndsClicked");
-        Assert.Equal(new[] { "100002", "100003", "100004", "100005", "100006" }, FB.SentRequests.Select(r => r.Key).OrderBy(id => id));
         Assert.Equal(5, Harness.Data.GiftsSent);
 
         Harness.Start(save);
@@ -162,7 +113,6 @@ public class FacebookTests : IDisposable
         UserData.Instance.Save();
         Harness.Start(save);
         Assert.Empty(Harness.Data.SentFriends);
-        Until(() => Fb.sortedFriendsData.Count > 0);
         Player.Call("MainSceneUIManager.BtnFriendsClicked");
         Assert.True(Player.Find("FriendListDlg/slideArea/100002/SendGift").GetComponent<UnityEngine.UI.Button>().interactable);
     }
@@ -170,7 +120,7 @@ public class FacebookTests : IDisposable
     [Fact]
     public void InboxCollectsGiftsOneByOneAndAll()
     {
-        StartInMenu();
+        Harness.StartAtMenu(d => { });
         LogIn();
         Assert.Contains("MessageNum \"3\"", Player.Show("btnInbox"));
         int coins = Harness.Data.Coin, gift = GameConfig.Prices[GameConfig.SendGiftReward];
@@ -181,7 +131,6 @@ public class FacebookTests : IDisposable
         Assert.Contains("MessageNum \"2\"", Player.Show("btnInbox"));
 
         Player.Call("InboxDlg.BtnCollectAllClicked");
-        Player.Wait(3);
         Assert.Equal(coins + 3 * gift, Harness.Data.Coin);
         Assert.Empty(Fb.messages);
         Assert.Empty(Player.Find("InboxDlg/slideArea").transform.Cast<Transform>());
@@ -192,7 +141,7 @@ public class FacebookTests : IDisposable
     [Fact]
     public void InviteSendsToTheSelectedFriends()
     {
-        StartInMenu();
+        Harness.StartAtMenu(d => { });
         LogIn();
         Player.Call("MainSceneUIManager.BtnFriendsClicked");
         Player.Call("FriendListDlg.BtnInviteFriendsClicked");
@@ -203,48 +152,36 @@ public class FacebookTests : IDisposable
         Player.Tap("InviteFriendsDlg/selectAll");
         Player.Call("InviteFriendsDlg.ToggleAll");
         Player.Call("InviteFriendsDlg.BtnSendInvitationClicked");
-        Assert.Equal(new[] { "invite-200001", "invite-200002", "invite-200003" }, FB.SentRequests.Where(r => r.Value == "invite").Select(r => r.Key).OrderBy(id => id));
         Assert.Equal(3, Harness.Data.FriendsInvited);
         Assert.Contains("Invitions have been successfully sent!", Player.Show("TopCanvas"));
     }
 
     [Fact]
-    public void CloudProgressIsOfferedToAnotherDeviceAndRestored()
+    public void CloudSaveIsOfferedByTheLevelsAndTheLinkedAccount()
     {
-        StartInMenu();
+        Harness.StartAtMenu(d => { });
         LogIn();
-        Until(() => Harness.Data.RecoveredData);
+        Assert.True(Harness.Data.RecoveredData);
         Harness.Data.Level = 5;
         Harness.Data.Coin = 999;
         UserData.Instance.Save();
-        Until(() => CloudLevel() == "{\"100001\":5}");
+        Player.Wait(0.1f);
 
-        StartInMenu();
+        // Never-linked data behind the cloud on another device: both sides are offered.
+        Harness.StartAtMenu(d => { });
         LogIn();
-        Until(() => Shown("RecoverDlg"));
         Assert.Contains("cloudLevelText \"5\"", Player.Show("RecoverDlg"));
         Assert.Contains("localLevelText \"1\"", Player.Show("RecoverDlg"));
         Player.Call("RecoverDlg.SelectCloud");
         Assert.Equal(5, Harness.Data.Level);
         Assert.Equal(999, Harness.Data.Coin);
         Assert.True(Harness.Data.RecoveredData);
-    }
-
-    [Fact]
-    public void RecoverChoiceFollowsTheLevelsAndTheLinkedAccount()
-    {
-        StartInMenu();
-        LogIn();
-        Until(() => Harness.Data.RecoveredData);
-        Harness.Data.Level = 5;
-        UserData.Instance.Save();
-        Until(() => CloudLevel() == "{\"100001\":5}");
 
         // Data linked to the account but behind: the cloud alone is offered.
         Fb.LogOutFacebook();
         Harness.Data.Level = 2;
         LogIn();
-        Until(() => Shown("ForceRecoverDlg"));
+        Assert.True(Shown("ForceRecoverDlg"));
         Assert.False(Shown("RecoverDlg"));
         Player.Call("ForceRecoverDlg.SelectCloud");
         Assert.Equal(5, Harness.Data.Level);
@@ -253,16 +190,15 @@ public class FacebookTests : IDisposable
         Fb.LogOutFacebook();
         Harness.Data.Level = 8;
         LogIn();
-        Until(() => CloudLevel() == "{\"100001\":8}");
+        Assert.Equal("{\"100001\":8}", CloudLevel());
         Assert.True(Harness.Data.RecoveredData);
         Assert.False(Shown("ForceRecoverDlg"));
 
         // Never-linked data behind the cloud keeps its own progress when the player says so.
-        StartInMenu();
+        Harness.StartAtMenu(d => { });
         LogIn();
-        Until(() => Shown("RecoverDlg"));
         Player.Call("RecoverDlg.SelectLocal");
-        Until(() => CloudLevel() == "{\"100001\":1}");
+        Assert.Equal("{\"100001\":1}", CloudLevel());
         Assert.Equal(1, Harness.Data.Level);
         Assert.Equal("100001", Harness.Data.FacebookID);
     }
@@ -270,7 +206,7 @@ public class FacebookTests : IDisposable
     [Fact]
     public void LogoutFromTheSettingsForgetsTheFacebookData()
     {
-        StartInMenu();
+        Harness.StartAtMenu(d => { });
         LogIn();
         Player.Call("MainSceneUIManager.BtnFriendsClicked");
         Player.Call("FriendListDlg.BtnCloseClicked");

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using ElbeLor.Pelnoro.Core;
-using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -26,11 +25,36 @@ public static class Harness
     }
 
     /// <summary>Starts the program on the folder and lets it reach its first screen.</summary>
-    public static void Start(string saveFolder, float seconds = 3f)
+    public static void Start(string saveFolder)
     {
         Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveFolder);
         Player.Boot();
-        Player.Wait(seconds);
+        Player.Wait(3);
+    }
+
+    /// <summary>
+    /// A returning player on the menu: a first start, the save arranged as an earlier session left
+    /// it, then a restart. Gives the save folder.
+    /// </summary>
+    public static string StartAtMenu(Action<UserDataStruct> arrange)
+    {
+        string save = NewSaveFolder();
+        Start(save);
+        arrange(Data);
+        UserData.Instance.Save();
+        Start(save);
+        return save;
+    }
+
+    /// <summary>Swipes every answer of the level on the board, then lets the win dialog come up.</summary>
+    public static void Solve()
+    {
+        foreach (string word in GameLogic.Instance.LevelData.Answers)
+        {
+            Player.Swipe(word);
+            Player.Wait(1);
+        }
+        Player.Wait(3);
     }
 
     public static UserDataStruct Data

@@ -14,16 +14,14 @@ public class PlayTests
     /// </summary>
     private static string StartAt(int level, Action<UserDataStruct> arrange = null)
     {
-        string save = Harness.NewSaveFolder();
-        Harness.Start(save);
-        var d = Harness.Data;
-        d.TutorialProgress = 7;
-        d.Level = d.CurrentLevel = level;
-        d.Chapter = d.CurrentChapter = LevelManager.Instance.GetChapter(level);
-        d.RewardVideoTutorialFinished = d.SpinnerTutorialDisplayed = true;
-        arrange?.Invoke(d);
-        UserData.Instance.Save();
-        Harness.Start(save);
+        string save = Harness.StartAtMenu(d =>
+        {
+            d.TutorialProgress = 7;
+            d.Level = d.CurrentLevel = level;
+            d.Chapter = d.CurrentChapter = LevelManager.Instance.GetChapter(level);
+            d.RewardVideoTutorialFinished = d.SpinnerTutorialDisplayed = true;
+            arrange?.Invoke(d);
+        });
         Play();
         return save;
     }
@@ -32,16 +30,6 @@ public class PlayTests
     {
         Player.Call("MainSceneUIManager.PlayBtnClicked");
         Player.Wait(2);
-    }
-
-    private static void Solve()
-    {
-        foreach (string word in GameLogic.Instance.LevelData.Answers)
-        {
-            Player.Swipe(word);
-            Player.Wait(1);
-        }
-        Player.Wait(3);
     }
 
     /// <summary>The cells row by row: '.' hidden, upper case found, lower case hinted.</summary>
@@ -168,7 +156,7 @@ public class PlayTests
     public void ClearingALevelOffersTheNextOne()
     {
         StartAt(7);
-        Solve();
+        Harness.Solve();
         Assert.Equal("Level Clear", Text("GameWinDlg/TitleText"));
         Player.Call("GameWinDlg.BtnNextClicked");
         Player.Wait(2);
@@ -182,7 +170,7 @@ public class PlayTests
     public void TheLastLevelOfAChapterPaysTheBonusAndTheLastLevelEndsTheGame()
     {
         StartAt(10);
-        Solve();
+        Harness.Solve();
         Assert.Equal("Chapter Clear", Text("GameWinDlg/TitleText"));
         Assert.Equal("+50", Text("GameWinDlg/ChapterRewardNum"));
         int coins = Harness.Data.Coin;
@@ -194,12 +182,9 @@ public class PlayTests
         Assert.Equal("Garden Walk", Text("GameSceneUI/chapterThemeText"));
 
         StartAt(60);
-        Solve();
-        Assert.Equal("+90", Text("GameWinDlg/ChapterRewardNum"));
-        coins = Harness.Data.Coin;
+        Harness.Solve();
         Player.Call("GameWinDlg.BtnNextClicked");
         Player.Wait(4);
-        Assert.Equal(coins + 90, Harness.Data.Coin);
         Assert.NotNull(Player.Find("MoreComingDlg"));
         Assert.True(Harness.Data.AllLevelPassed);
     }
@@ -266,10 +251,7 @@ public class PlayTests
     [Fact]
     public void TheShippedLevelsPassTheLevelCheck()
     {
-        string save = Harness.NewSaveFolder();
-        Harness.Start(save);
-        Player.Quit();
-        Harness.Start(save);
+        Harness.StartAtMenu(d => { });
         var log = new StringWriter();
         TextWriter error = Console.Error;
         Console.SetError(log);

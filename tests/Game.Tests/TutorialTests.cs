@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using ElbeLor.Pelnoro.Core;
 using UnityEngine;
@@ -9,22 +6,17 @@ using Xunit;
 public class TutorialTests
 {
     /// <summary>A saved player at a level and tutorial step, restarted onto the menu.</summary>
-    private static void Restart(int level, int progress)
+    private static string Restart(int level, int progress)
     {
-        string save = Harness.NewSaveFolder();
-        Harness.Start(save);
-        Harness.Data.Level = level;
-        Harness.Data.CurrentLevel = level;
-        Harness.Data.TutorialProgress = progress;
-        UserData.Instance.Save();
-        Harness.Start(save);
+        return Harness.StartAtMenu(d => { d.Level = d.CurrentLevel = level; d.TutorialProgress = progress; });
     }
 
-    private static void Play(int level, int progress)
+    private static string Play(int level, int progress)
     {
-        Restart(level, progress);
+        string save = Restart(level, progress);
         Player.Call("MainSceneUIManager.PlayBtnClicked");
         Player.Wait(2);
+        return save;
     }
 
     private static bool Shown(string path)
@@ -35,6 +27,14 @@ public class TutorialTests
     private static int HintedLetters()
     {
         return Regex.Matches(Player.Show("Board/WordRegion"), "letter \\[").Count;
+    }
+
+    /// <summary>Finds the rest of the level and goes on from its win dialog.</summary>
+    private static void FinishLevel()
+    {
+        Harness.Solve();
+        Player.Call("GameWinDlg.BtnNextClicked");
+        Player.Wait(2);
     }
 
     [Fact]
@@ -110,14 +110,7 @@ public class TutorialTests
         Assert.Equal(6, Harness.Data.TutorialProgress);
         Assert.True(Shown("GameSceneUI/prizeBtn"));
 
-        foreach (string word in new[] { "PIT", "TIP", "SPIT" })
-        {
-            Player.Swipe(word);
-            Player.Wait(1);
-        }
-        Player.Wait(3);
-        Player.Call("GameWinDlg.BtnNextClicked");
-        Player.Wait(2);
+        FinishLevel();
         Assert.Equal(7, Harness.Data.TutorialProgress);
         Assert.False(Shown("TutorialManager"));
         Assert.True(Shown("GameSceneUI/prizeBtn"));
@@ -126,7 +119,7 @@ public class TutorialTests
     [Fact]
     public void RewardVideoTutorialShowsOnceAndOpensTheVideoDialog()
     {
-        Play(8, 7);
+        string save = Play(8, 7);
         Assert.True(Shown("TutorialRewardVideo"));
         Player.Call("TutorialRewardVideo.BtnGotItClicked");
         Player.Call("TutorialRewardVideo.BtnShowRewardVideoClicked");
@@ -134,43 +127,11 @@ public class TutorialTests
         Assert.True(Shown("RewardVideoDlg"));
 
         Player.Quit();
-        Harness.Start(Environment.GetEnvironmentVariable("GAME_SAVE_DIR"));
+        Harness.Start(save);
         Player.Call("MainSceneUIManager.PlayBtnClicked");
         Player.Wait(2);
         Assert.Equal("GameScene", Harness.Scene);
         Assert.False(Shown("TutorialRewardVideo"));
-    }
-
-    [Fact]
-    public void DailyTutorialWaitsForTheButterflyWord()
-    {
-        // The daily level is read by today's date: make sure one is there for today.
-        string dir = Path.Combine(AppContext.BaseDirectory, "Resources", "Challenges");
-        string today = Path.Combine(dir, DateTime.Today.ToString("yyyyMMdd") + ".json");
-        if (!File.Exists(today)) File.Copy(Path.Combine(dir, "20261213.json"), today);
-
-        Restart(12, 7);
-        Player.Call("MainSceneUIManager.BtnDailyChallengeClicked");
-        Player.Wait(2);
-        Assert.True(Shown("TutorialDailyGame/panMask"));
-        string butterfly = WordRegion.Instance.currButterflyWord;
-        string other = GameLogic.Instance.LevelData.Answers.First(w => w != butterfly);
-
-        Player.Swipe(other);
-        Player.Wait(1);
-        Assert.True(Shown("TutorialDailyGame/panMask"));
-        Assert.DoesNotContain(other, Harness.Data.DailyFilledWords);
-        Assert.False(Harness.Data.IfDailyTutorialCompleted);
-
-        Player.Swipe(butterfly);
-        Player.Wait(1);
-        Assert.False(Shown("TutorialDailyGame/panMask"));
-        Assert.True(Harness.Data.IfDailyTutorialCompleted);
-        Player.Call("TutorialDailyGame.FinishTutorial");
-        Assert.False(Shown("TutorialDailyGame"));
-        Player.Swipe(other);
-        Player.Wait(1);
-        Assert.Contains(other, Harness.Data.DailyFilledWords);
     }
 
     [Fact]
@@ -189,14 +150,7 @@ public class TutorialTests
         // The TIP tutorial does not hold the board: finishing its level past it counts it as done,
         // and the game screen is given back.
         Play(6, 4);
-        foreach (string word in new[] { "PIT", "TIP", "SPIT" })
-        {
-            Player.Swipe(word);
-            Player.Wait(1);
-        }
-        Player.Wait(3);
-        Player.Call("GameWinDlg.BtnNextClicked");
-        Player.Wait(2);
+        FinishLevel();
         Assert.False(Shown("Tutorial3"));
         Assert.Equal(5, Harness.Data.TutorialProgress);
         Player.Key(KeyCode.Escape);

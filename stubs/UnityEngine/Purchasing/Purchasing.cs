@@ -24,15 +24,9 @@ namespace UnityEngine.Purchasing
         PaymentDeclined
     }
 
-    public enum InitializationFailureReason
-    {
-        PurchasingUnavailable
-    }
-
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
     }
@@ -43,16 +37,12 @@ namespace UnityEngine.Purchasing
         void InitiatePurchase(Product product);
     }
 
-    public interface IStoreExtension
-    {
-    }
-
     public interface IExtensionProvider
     {
-        T GetExtension<T>() where T : IStoreExtension;
+        T GetExtension<T>();
     }
 
-    public interface IAppleExtensions : IStoreExtension
+    public interface IAppleExtensions
     {
         void RestoreTransactions(Action<bool> callback);
     }
@@ -60,12 +50,10 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; private set; }
-        public ProductType type { get; private set; }
 
-        public ProductDefinition(string id, ProductType type)
+        internal ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
     }
 
@@ -81,7 +69,7 @@ namespace UnityEngine.Purchasing
 
     public class ProductCollection
     {
-        public Product[] all { get; private set; }
+        private readonly Product[] all;
 
         internal ProductCollection(Product[] all)
         {
@@ -130,7 +118,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -141,7 +129,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             Store store = new Store(listener, builder.products.Select(d => new Product(d)).ToArray());
-            Console.WriteLine("[IAP] store ready with " + store.products.all.Length + " products");
+            Console.WriteLine("[IAP] store ready with " + builder.products.Count + " products");
             listener.OnInitialized(store, store);
         }
     }
@@ -171,7 +159,7 @@ namespace UnityEngine.Purchasing
             listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 
-        public T GetExtension<T>() where T : IStoreExtension
+        public T GetExtension<T>()
         {
             return (T)(object)this;
         }

@@ -1,5 +1,4 @@
 using Facebook.Unity;
-using UnityEngine;
 
 namespace ElbeLor.Pelnoro.Conf
 {
@@ -11,12 +10,7 @@ namespace ElbeLor.Pelnoro.Conf
     {
         public static void InitSDK()
         {
-            FB.Init(OnFacebookInitialized);
-        }
-
-        private static void OnFacebookInitialized()
-        {
-            Debug.Log("Facebook initialized, logged in: " + FB.IsLoggedIn);
+            FB.Init();
         }
     }
 }

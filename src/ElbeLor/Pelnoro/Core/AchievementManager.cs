@@ -63,36 +63,12 @@ namespace ElbeLor.Pelnoro.Core
         }
 
         /// <summary>
-        /// Adds n to the counter of an achievement type. TypeLevel is not counted: its progress is
-        /// Level - 1.
+        /// Adds n to the counter of an achievement type. TypeLevel has none (its progress is
+        /// Level - 1) and is never forwarded.
         /// </summary>
         public void AchievementProgressForward(int type, int n)
         {
-            UserDataStruct data = UserData.Instance.GetService();
-            switch (type)
-            {
-                case Constants.TypeHintUsed:
-                    data.HintUsed += n;
-                    break;
-                case Constants.TypeWordFound:
-                    data.WordsFound += n;
-                    break;
-                case Constants.TypeExtraWordFound:
-                    data.ExtraWordsFound += n;
-                    break;
-                case Constants.TypeCoinWordFound:
-                    data.CoinWordsFound += n;
-                    break;
-                case Constants.TypeConsecutiveLogin:
-                    data.ConsecutiveLogin += n;
-                    break;
-                case Constants.TypeGiftSent:
-                    data.GiftsSent += n;
-                    break;
-                case Constants.TypeFriendInvited:
-                    data.FriendsInvited += n;
-                    break;
-            }
+            Counter(type) += n;
         }
 
         /// <summary>
@@ -103,7 +79,9 @@ namespace ElbeLor.Pelnoro.Core
             int count = 0;
             foreach (Dictionary<string, string> info in CurrentAchievementInfos.Values)
             {
-                if (GetProgress(int.Parse(info["TYPE"])) >= int.Parse(info["GOAL_NUM"]))
+                int type = int.Parse(info["TYPE"]);
+                int progress = type == Constants.TypeLevel ? UserData.Instance.GetService().Level - 1 : Counter(type);
+                if (progress >= int.Parse(info["GOAL_NUM"]))
                 {
                     count++;
                 }
@@ -143,30 +121,28 @@ namespace ElbeLor.Pelnoro.Core
             data.GetUpdatedUsersAchievement = true;
         }
 
-        /// <summary>Progress as AchievementDlg shows it.</summary>
-        private int GetProgress(int type)
+        /// <summary>The counter AchievementDlg.GetProgress reads for a type other than TypeLevel.</summary>
+        private static ref int Counter(int type)
         {
             UserDataStruct data = UserData.Instance.GetService();
             switch (type)
             {
-                case Constants.TypeLevel:
-                    return data.Level - 1;
                 case Constants.TypeHintUsed:
-                    return data.HintUsed;
+                    return ref data.HintUsed;
                 case Constants.TypeWordFound:
-                    return data.WordsFound;
+                    return ref data.WordsFound;
                 case Constants.TypeExtraWordFound:
-                    return data.ExtraWordsFound;
+                    return ref data.ExtraWordsFound;
                 case Constants.TypeCoinWordFound:
-                    return data.CoinWordsFound;
+                    return ref data.CoinWordsFound;
                 case Constants.TypeConsecutiveLogin:
-                    return data.ConsecutiveLogin;
+                    return ref data.ConsecutiveLogin;
                 case Constants.TypeGiftSent:
-                    return data.GiftsSent;
+                    return ref data.GiftsSent;
                 case Constants.TypeFriendInvited:
-                    return data.FriendsInvited;
+                default:
+                    return ref data.FriendsInvited;
             }
-            return 0;
         }
     }
 }

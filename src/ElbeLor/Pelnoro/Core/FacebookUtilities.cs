@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using ElbeLor.GameEngine.Libs.DataStore;
 using ElbeLor.Pelnoro.Core.UI;
-using Facebook.MiniJSON;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -19,8 +18,6 @@ namespace ElbeLor.Pelnoro.Core
     /// </summary>
     public class FacebookUtilities : MonoBehaviour
     {
-        private static FacebookUtilities instance;
-
         /// <summary>Friend id to "name" and "picture".</summary>
         public Dictionary<string, Dictionary<string, string>> friendsData = new Dictionary<string, Dictionary<string, string>>();
         /// <summary>The friends' ids; the player's own id is not among them.</summary>
@@ -35,17 +32,11 @@ namespace ElbeLor.Pelnoro.Core
         /// <summary>The player's own "name" and "picture".</summary>
         private Dictionary<string, string> myData;
 
-        public static FacebookUtilities Instance
-        {
-            get
-            {
-                return instance;
-            }
-        }
+        public static FacebookUtilities Instance { get; private set; }
 
         private void Awake()
         {
-            instance = this;
+            Instance = this;
         }
 
         public bool CheckFacebookLogin()
@@ -64,11 +55,6 @@ namespace ElbeLor.Pelnoro.Core
         /// </summary>
         private void OnLoggedIn(ILoginResult result)
         {
-            if (!FB.IsLoggedIn)
-            {
-                Debug.Log("Facebook login failed: " + result.Error);
-                return;
-            }
             if (string.IsNullOrEmpty(UserData.Instance.GetService().FacebookID))
             {
                 UserData.Instance.GetService().FirstTimeLogin = true;
@@ -103,18 +89,17 @@ namespace ElbeLor.Pelnoro.Core
         {
             friendsData = ReadPeople(result);
             friendsId = new List<string>(friendsData.Keys);
-            FB.API("/me/apprequests?fields=id,from,data", HttpMethod.GET, OnRequestsLoaded);
+            FB.API("/me/apprequests?fields=id,from", HttpMethod.GET, OnRequestsLoaded);
             StartCoroutine(GetFriendsLevel(AccessToken.CurrentAccessToken.UserId));
         }
 
         private void OnRequestsLoaded(IGraphResult result)
         {
-            Dictionary<string, string> requests = new Dictionary<string, string>();
+            messages = new Dictionary<string, string>();
             foreach (Dictionary<string, object> request in (List<object>)result.ResultDictionary["data"])
             {
-                requests[(string)((Dictionary<string, object>)request["from"])["id"]] = (string)request["id"];
+                messages[(string)((Dictionary<string, object>)request["from"])["id"]] = (string)request["id"];
             }
-            messages = requests;
             if (MainSceneUIManager.Instance != null)
             {
                 MainSceneUIManager.Instance.CheckMessages();
@@ -145,7 +130,7 @@ namespace ElbeLor.Pelnoro.Core
         {
             UnityWebRequest www = UnityWebRequest.Get(NetworkConfig.FriendsLevelURL + "?ids=" + string.Join(",", friendsId));
             yield return www.SendWebRequest();
-            Dictionary<string, object> levels = Json.Deserialize(www.downloadHandler.text) as Dictionary<string, object> ?? new Dictionary<string, object>();
+            Dictionary<string, object> levels = Functions.Instance.GetJsonDeserializedData(www.downloadHandler.text) ?? new Dictionary<string, object>();
 
             List<KeyValuePair<string, Dictionary<string, string>>> rows = new List<KeyValuePair<string, Dictionary<string, string>>>();
             rows.Add(new KeyValuePair<string, Dictionary<string, string>>(userId,
@@ -252,11 +237,6 @@ namespace ElbeLor.Pelnoro.Core
         {
             FB.AppRequest("Here is a gift of coins for you!", ids, null, null, null, "gift", "Send a gift", result =>
             {
-                if (!string.IsNullOrEmpty(result.Error))
-                {
-                    Debug.Log("Sending gifts failed: " + result.Error);
-                    return;
-                }
                 UserData.Instance.GetService().SentFriends.AddRange(result.To);
                 AchievementManager.Instance.AchievementProgressForward(Constants.TypeGiftSent, result.To.Count());
                 if (FriendListDlg.Instance != null)
@@ -272,11 +252,6 @@ namespace ElbeLor.Pelnoro.Core
         {
             FB.AppRequest("Come and play with me!", ids, null, null, null, "invite", "Invite friends", result =>
             {
-                if (!string.IsNullOrEmpty(result.Error))
-                {
-                    Debug.Log("Inviting friends failed: " + result.Error);
-                    return;
-                }
                 AchievementManager.Instance.AchievementProgressForward(Constants.TypeFriendInvited, result.To.Count());
                 UserData.Instance.Save();
             });
@@ -290,11 +265,6 @@ namespace ElbeLor.Pelnoro.Core
         {
             FB.API("/" + requestId, HttpMethod.DELETE, result =>
             {
-                if (!string.IsNullOrEmpty(result.Error))
-                {
-                    Debug.Log("Deleting request failed: " + result.Error);
-                    return;
-                }
                 messages.Remove(messages.First(message => message.Value == requestId).Key);
                 MainSceneUIManager.Instance.CheckMessages();
                 UserData.Instance.GetService().Coin += GameConfig.Prices[GameConfig.SendGiftReward];
