@@ -61,9 +61,17 @@ public class TutorialTests
     }
 
     [Fact]
-    public void HintTutorialGivesAFreeHint()
+    public void HintTutorialGivesAFreeHintOnLevelThreeOnly()
     {
-        Play(3, 2);
+        // Before its level a hint costs the price and leaves the tutorial to come.
+        Play(2, 2);
+        int before = Harness.Data.Coin;
+        Player.Call("GameSceneUIManager.HintBtnClicked");
+        Player.Wait(1);
+        Assert.Equal(before - GameConfig.Prices[GameConfig.HintPrice], Harness.Data.Coin);
+        Assert.Equal(2, Harness.Data.TutorialProgress);
+
+        FinishLevel();
         Assert.True(Shown("Tutorial2/infoStep1"));
         Player.Call("Tutorial2.BtnGotItClicked");
         Assert.True(Shown("Tutorial2/infoStep2"));

@@ -30,9 +30,13 @@ namespace ElbeLor.Pelnoro.Core
             }
         }
 
+        /// <summary>
+        /// Whether the tutorial is the current step and under way: its overlay is up, or, for
+        /// tutorial 4, about to be shown for the extra word.
+        /// </summary>
         public bool CheckCurrentTutorial(int tutorial)
         {
-            return CurrentTutorial == tutorial;
+            return CurrentTutorial == tutorial && (tutorial == 4 || current != null);
         }
 
         /// <summary>
