@@ -275,6 +275,25 @@ public class OfferTests
     }
 
     [Fact]
+    public void ComingBackFromRatingShowsTheRateRewardWhoseClaimPaysFiftyOnce()
+    {
+        Arrange(10, d => d.Spinned = true);
+        WinLevelTen();
+        Player.Call("HavingFunDlg.BtnYesClicked");
+        Player.Call("RateDlg.BtnRateClicked");
+        Player.Execute("pause");
+        Player.Execute("resume");
+        Assert.Null(Player.Find("RateDlg"));
+        int coins = Harness.Data.Coin;
+        Player.Call("RateRewardDlg.BtnClaimClicked");
+        Player.Wait(4);
+        Assert.Equal(coins + 50, Harness.Data.Coin);
+        Player.Execute("pause");
+        Player.Execute("resume");
+        Assert.Null(Player.Find("RateRewardDlg"));
+    }
+
+    [Fact]
     public void RatePromptComesAtLevelElevenOnceThenOnChapterStartsThreeDaysApart()
     {
         Arrange(11);

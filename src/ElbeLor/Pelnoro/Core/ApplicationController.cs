@@ -16,6 +16,13 @@ namespace ElbeLor.Pelnoro.Core
             else
             {
                 NotificationManager.UnregisterAllNotifications();
+                if (GlobalVariables.SwitchOutRate)
+                {
+                    GlobalVariables.SwitchOutRate = false;
+                    DialogManager.Instance.HideDialog("RateDlg");
+                    DialogManager.Instance.ShowDialog("RateRewardDlg");
+                }
+                GlobalVariables.ResumeFromDesktop = true;
             }
         }
 
