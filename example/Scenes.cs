@@ -18,8 +18,8 @@ public static class Scenes
         Engine.Scenes.Add(new KeyValuePair<string, Action>("LogoScene", BuildLogoScene));
         Engine.Scenes.Add(new KeyValuePair<string, Action>("MainScene", BuildMainScene));
         Engine.Scenes.Add(new KeyValuePair<string, Action>("GameScene", BuildGameScene));
-        Engine.Scenes.Add(new KeyValuePair<string, Action>("ChapterScene", () => NewCamera()));
-        Engine.Scenes.Add(new KeyValuePair<string, Action>("DailyScene", () => NewCamera()));
+        Engine.Scenes.Add(new KeyValuePair<string, Action>("ChapterScene", BuildChapterScene));
+        Engine.Scenes.Add(new KeyValuePair<string, Action>("DailyScene", BuildDailyScene));
         Engine.PrefabResolver = Prefab;
     }
 
@@ -53,6 +53,18 @@ public static class Scenes
     {
         NewCamera();
         new GameObject("MainSceneManager").AddComponent<MainSceneManager>();
+    }
+
+    private static void BuildChapterScene()
+    {
+        NewCamera();
+        new GameObject("ChapterSceneManager").AddComponent<ChapterSceneManager>();
+    }
+
+    private static void BuildDailyScene()
+    {
+        NewCamera();
+        new GameObject("DailySceneManager").AddComponent<DailySceneManager>();
     }
 
     /// <summary>

@@ -139,9 +139,9 @@ public class DailyTests : IDisposable
     }
 
     [Fact]
-    public void FinishingPaysTheDailyRewardAndRecordsTheDay()
+    public void FinishingPaysTheDailyRewardRecordsTheDayAndDailySceneKeepsThemAndGoesBackToTheMenu()
     {
-        StartAtMenu(d => d.IfDailyTutorialCompleted = true);
+        string save = StartAtMenu(d => d.IfDailyTutorialCompleted = d.RewardVideoTutorialFinished = true);
         StartDaily();
         // RAG uncovers a star of the coin word first; the coin word is played last.
         Harness.Solve();
@@ -154,6 +154,26 @@ public class DailyTests : IDisposable
         Player.Wait(3);
         Assert.Equal(coins + GameConfig.Prices[GameConfig.DailyReward], Harness.Data.Coin);
         Assert.Equal("DailyScene", Harness.Scene);
+        // Only the daily canvas is up, its label showing the coins; the win is saved on pause and quit.
+        Assert.Equal("UI\n  DailySceneUI(Clone)\n    coinImg [sprite]\n    coinLabel \"" + Harness.Data.Coin
+            + "\"\n  Dialogs(Clone)\n  TutorialManager(Clone)\n", Player.Show("MyGame/UI").Replace("\r", ""));
+        coins = Harness.Data.Coin;
+        Player.Execute("pause");
+        Player.Quit();
+
+        Harness.Start(save);
+        Assert.Equal(coins, Harness.Data.Coin);
+        StartDaily();
+        Assert.True(Player.Find("Dialogs/DailyCompleteDlg") != null);
+        Player.Call("MainSceneUIManager.PlayBtnClicked");
+        Player.Wait(3);
+        Player.Key(KeyCode.Escape);
+        Player.Call("GameSettingDlg.BtnDailyChallengeBonusClicked");
+        Player.Wait(2);
+        Assert.Equal("DailyScene", Harness.Scene);
+        Player.Key(KeyCode.Escape);
+        Player.Wait(2);
+        Assert.Equal("MainScene", Harness.Scene);
         Assert.Empty(Engine.Exceptions);
     }
 

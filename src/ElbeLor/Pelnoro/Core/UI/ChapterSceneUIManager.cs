@@ -22,6 +22,11 @@ namespace ElbeLor.Pelnoro.Core.UI
             Functions.Instance.UpdateCamera(gameObject, "UI", UIConfig.BaseUISortingOrder);
         }
 
+        public void ShowUI()
+        {
+            gameObject.SetActive(true);
+        }
+
         public void HideUI()
         {
             gameObject.SetActive(false);

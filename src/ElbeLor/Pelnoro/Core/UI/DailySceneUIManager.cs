@@ -26,6 +26,12 @@ namespace ElbeLor.Pelnoro.Core.UI
             Functions.Instance.UpdateCamera(gameObject, "UI", UIConfig.BaseUISortingOrder);
         }
 
+        public void ShowUI()
+        {
+            gameObject.SetActive(true);
+            coinLabel.text = UserData.Instance.GetService().Coin.ToString();
+        }
+
         public void HideUI()
         {
             gameObject.SetActive(false);
