@@ -2,9 +2,10 @@
 // local test user of users.json (shipped beside the program) at once; the Graph API answers that
 // user, their friends, invitable friends and the app requests sent to them from the same file. The
 // file's picture paths are served by the game server the game uses (GAME_SERVER_URL, else
-// Config/Network's ServerURL). App requests the game sends are printed; those it deletes leave
-// the user's requests until the next Init. As the SDK keeps its access token, the login is kept in
-// the save folder and restored by Init.
+// Config/Network's ServerURL). App requests the game sends are printed; those it deletes stay
+// deleted, as on Facebook: their ids are kept in the save folder. As the SDK keeps its access
+// token, the login is kept there too and restored by Init. A link share is printed and answered
+// posted; only a test, by setting FB.CancelShareForTests from its own code, can have it cancelled.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +22,12 @@ namespace Facebook.Unity
     {
         /// <summary>The answer as MiniJSON gives JSON: objects, List&lt;object&gt; arrays, strings.</summary>
         IDictionary<string, object> ResultDictionary { get; }
+
+        /// <summary>The user cancelled the dialog.</summary>
+        bool Cancelled { get; }
+
+        /// <summary>Why the call failed, or null.</summary>
+        string Error { get; }
     }
 
     public interface ILoginResult : IResult { }
@@ -32,9 +39,15 @@ namespace Facebook.Unity
         IEnumerable<string> To { get; }
     }
 
-    internal sealed class Result : ILoginResult, IGraphResult, IAppRequestResult
+    public interface IShareResult : IResult { }
+
+    internal sealed class Result : ILoginResult, IGraphResult, IAppRequestResult, IShareResult
     {
         public IDictionary<string, object> ResultDictionary { get; set; }
+
+        public bool Cancelled { get; set; }
+
+        public string Error { get; set; }
 
         public IEnumerable<string> To { get; set; }
     }
@@ -59,11 +72,12 @@ namespace Facebook.Unity
 
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
-        /// <summary>Reads users.json afresh (so deleted requests come back) and restores a kept login.</summary>
+        /// <summary>Reads users.json less the requests deleted before, and restores a kept login.</summary>
         public static void Init()
         {
             users = Json.Deserialize(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "users.json"))) as Dictionary<string, object>;
-            inbox = ((List<object>)users["appRequests"]).Cast<Dictionary<string, object>>().ToList();
+            string[] deleted = File.Exists(DeletedFile()) ? File.ReadAllLines(DeletedFile()) : new string[0];
+            inbox = ((List<object>)users["appRequests"]).Cast<Dictionary<string, object>>().Where(r => !deleted.Contains((string)r["id"])).ToList();
             AccessToken.CurrentAccessToken = File.Exists(TokenFile()) ? new AccessToken(File.ReadAllText(TokenFile())) : null;
             IsInitialized = true;
             Console.WriteLine("[Facebook] initialized, logged in: " + IsLoggedIn);
@@ -98,6 +112,7 @@ namespace Facebook.Unity
             if (method == HttpMethod.DELETE)
             {
                 inbox.RemoveAll(r => (string)r["id"] == path);
+                File.AppendAllLines(DeletedFile(), new[] { path });
                 Console.WriteLine("[Facebook] deleted app request " + path);
             }
             else if (path == "me")
@@ -128,6 +143,19 @@ namespace Facebook.Unity
             callback(new Result { To = recipients });
         }
 
+        /// <summary>
+        /// For tests only, set from a test's own code: while true, link shares are cancelled.
+        /// Nothing else sets it.
+        /// </summary>
+        public static bool CancelShareForTests;
+
+        /// <summary>Shares a link: printed, and answered posted (cancelled only for a test).</summary>
+        public static void ShareLink(Uri contentURL, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
+        {
+            Console.WriteLine("[Facebook] share link " + contentURL + (CancelShareForTests ? ": cancelled" : ": posted"));
+            callback(new Result { Cancelled = CancelShareForTests });
+        }
+
         /// <summary>The game server's address, as the game's ConfigManager finds it.</summary>
         private static string Server()
         {
@@ -152,5 +180,7 @@ namespace Facebook.Unity
         }
 
         private static string TokenFile() { return Path.Combine(UnityEngine.Application.persistentDataPath, "facebook_token"); }
+
+        private static string DeletedFile() { return Path.Combine(UnityEngine.Application.persistentDataPath, "facebook_deleted_requests"); }
     }
 }

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using ElbeLor.Pelnoro.Core;
 using ElbeLor.Pelnoro.Core.UI;
+using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
@@ -39,6 +40,7 @@ public class FacebookTests : IDisposable
     public void Dispose()
     {
         GameServer.Stop();
+        FB.CancelShareForTests = false;
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverBefore);
     }
 
@@ -64,8 +66,48 @@ public class FacebookTests : IDisposable
         return new HttpClient().GetStringAsync(server + "/levels?ids=100001").Result;
     }
 
+    /// <summary>A player at level 7 with a full prize box (a base reward of 10) opens PrizeDlg.</summary>
+    private static void OpenFullPrizeBox()
+    {
+        Harness.StartAtMenu(d =>
+        {
+            d.TutorialProgress = 7;
+            d.Level = d.CurrentLevel = 7;
+            d.RewardVideoTutorialFinished = d.SpinnerTutorialDisplayed = d.FirstExtraWordTriggered = true;
+            d.Coin = 100;
+            d.LevelExtraWordFound = 3;
+        });
+        Player.Call("MainSceneUIManager.PlayBtnClicked");
+        Player.Wait(2);
+        Player.Call("GameSceneUIManager.PrizeBtnClicked");
+        Assert.Contains("nextBtnLabel \"Collect\"", Player.Show("PrizeDlg"));
+    }
+
     [Fact]
-    public void LoginHidesTheButtonAndPaysTheBonusOnce()
+    public void PrizeBoxShareIsMadeAndPaysTheShareRewardOnce()
+    {
+        OpenFullPrizeBox();
+        Player.Call("PrizeDlg.BtnShareClicked");
+        Player.Wait(5);
+        Assert.Equal(115, Harness.Data.Coin);
+        Assert.Equal(1, Harness.Data.ExtraWordLevel);
+        Assert.False(Shown("PrizeDlg"));
+    }
+
+    [Fact]
+    public void CancelledPrizeBoxShareGivesTheButtonsBackAndPaysNothing()
+    {
+        OpenFullPrizeBox();
+        FB.CancelShareForTests = true;
+        Player.Call("PrizeDlg.BtnShareClicked");
+        Player.Wait(5);
+        Assert.Equal(100, Harness.Data.Coin);
+        Assert.Equal(0, Harness.Data.ExtraWordLevel);
+        Assert.Equal("tapped PrizeDlg/closeBtn", Player.Tap("PrizeDlg/closeBtn"));
+    }
+
+    [Fact]
+    public void LoginHidesTheButtonAndPaysTheBonusOncePerAccount()
     {
         Harness.StartAtMenu(d => { });
         Assert.True(Shown("VerticalButtons/Facebook"));
@@ -87,6 +129,12 @@ public class FacebookTests : IDisposable
         Player.Wait(5);
         Assert.Equal(coins + GameConfig.Prices[GameConfig.FacebookLoginReward], Harness.Data.Coin);
         Assert.False(Shown("LoginNoticeDlg"));
+
+        // Another device at the same level: the account's save is in the cloud, so no bonus.
+        Harness.StartAtMenu(d => { });
+        LogIn();
+        Assert.True(Shown("LoginNoticeDlg"));
+        Assert.False(Shown("LoginNoticeDlg/firstTimeLoginBonus"));
     }
 
     [Fact]
@@ -118,9 +166,9 @@ public class FacebookTests : IDisposable
     }
 
     [Fact]
-    public void InboxCollectsGiftsOneByOneAndAll()
+    public void InboxCollectsGiftsOneByOneAndAllForGood()
     {
-        Harness.StartAtMenu(d => { });
+        string save = Harness.StartAtMenu(d => { });
         LogIn();
         Assert.Contains("MessageNum \"3\"", Player.Show("btnInbox"));
         int coins = Harness.Data.Coin, gift = GameConfig.Prices[GameConfig.SendGiftReward];
@@ -135,6 +183,11 @@ public class FacebookTests : IDisposable
         Assert.Empty(Fb.messages);
         Assert.Empty(Player.Find("InboxDlg/slideArea").transform.Cast<Transform>());
         Assert.True(Shown("InboxDlg/noMsgInfo"));
+        Assert.False(Shown("btnInbox/RedPoint"));
+
+        Harness.Start(save);
+        Player.Wait(0.1f);
+        Assert.Empty(Fb.messages);
         Assert.False(Shown("btnInbox/RedPoint"));
     }
 

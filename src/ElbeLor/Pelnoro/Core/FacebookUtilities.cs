@@ -39,6 +39,21 @@ namespace ElbeLor.Pelnoro.Core
             Instance = this;
         }
 
+        /// <summary>
+        /// Makes the share a dialog asks for with GlobalVariables.IsSharing: the game's store link
+        /// through FB.ShareLink, answered by ShareLinkSuccess, or by ShareLinkFailed when the share
+        /// was cancelled or failed.
+        /// </summary>
+        private void Update()
+        {
+            if (GlobalVariables.IsSharing)
+            {
+                GlobalVariables.IsSharing = false;
+                FB.ShareLink(new Uri("https://play.google.com/store/apps/details?id=" + GeneralConfig.PackageName), callback: result =>
+                    EventManager.Instance.TriggerEvent(result.Cancelled || !string.IsNullOrEmpty(result.Error) ? Constants.ShareLinkFailed : Constants.ShareLinkSuccess));
+            }
+        }
+
         public bool CheckFacebookLogin()
         {
             return FB.IsInitialized && FB.IsLoggedIn;
@@ -49,18 +64,23 @@ namespace ElbeLor.Pelnoro.Core
             FB.LogInWithReadPermissions(new List<string> { "public_profile", "user_friends" }, OnLoggedIn);
         }
 
-        /// <summary>
-        /// Data never linked to a Facebook account gets the first-login bonus, which LoginNoticeDlg
-        /// pays when it is confirmed; later logins show the notice without it.
-        /// </summary>
         private void OnLoggedIn(ILoginResult result)
         {
-            if (string.IsNullOrEmpty(UserData.Instance.GetService().FacebookID))
-            {
-                UserData.Instance.GetService().FirstTimeLogin = true;
-            }
-            DialogManager.Instance.ShowDialog("LoginNoticeDlg");
             EventManager.Instance.TriggerEvent(Constants.FacebookStatusChanged);
+            StartCoroutine(ShowLoginNotice(AccessToken.CurrentAccessToken.UserId));
+        }
+
+        /// <summary>
+        /// The first-login bonus is the account's: an account the cloud keeps no save of gets it,
+        /// which LoginNoticeDlg pays when it is confirmed; once its save is in the cloud, logins
+        /// on any device show the notice without it. The data is loaded after the cloud answered.
+        /// </summary>
+        private IEnumerator ShowLoginNotice(string userId)
+        {
+            UnityWebRequest www = UnityWebRequest.Get(NetworkConfig.LoadDataURL + "?id=" + userId);
+            yield return www.SendWebRequest();
+            UserData.Instance.GetService().FirstTimeLogin = string.IsNullOrEmpty(www.error) && www.downloadHandler.text == string.Empty;
+            DialogManager.Instance.ShowDialog("LoginNoticeDlg");
             GetAllData();
         }
 
