@@ -150,7 +150,7 @@ namespace Facebook.Unity
         public static bool CancelShareForTests;
 
         /// <summary>Shares a link: printed, and answered posted (cancelled only for a test).</summary>
-        public static void ShareLink(Uri contentURL, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
+        public static void ShareLink(Uri contentURL, FacebookDelegate<IShareResult> callback)
         {
             Console.WriteLine("[Facebook] share link " + contentURL + (CancelShareForTests ? ": cancelled" : ": posted"));
             callback(new Result { Cancelled = CancelShareForTests });
