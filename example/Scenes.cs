@@ -158,7 +158,8 @@ public static class Scenes
                 go.AddComponent<TopCanvasManager>();
                 break;
             case "Prefabs/UI/MainSceneUI":
-                go.AddComponent<MainSceneUIManager>();
+                // The daily entry is one button, found by path and held in btnDaily.
+                go.AddComponent<MainSceneUIManager>().btnDaily = Button(Child(go, "VerticalButtons"), "DailyChallenge");
                 break;
             case "Prefabs/UI/GameSceneUI":
                 var ui = go.AddComponent<GameSceneUIManager>();
@@ -204,7 +205,15 @@ public static class Scenes
                 Pages(go, go.AddComponent<HowToPlayExtraDlg>(), 2);
                 break;
             case "Prefabs/UI/Dialogs/DailySpinDlg":
-                go.AddComponent<DailySpinDlg>().button = Button(go, "Spin");
+                var spin = go.AddComponent<DailySpinDlg>();
+                spin.button = Button(go, "Spin");
+                // The video button and the claim's messages start hidden; a claim turns them on.
+                foreach (string hidden in new[] { "buttonWatchVid", "congrats", "info" })
+                {
+                    GameObject child = Child(go, hidden);
+                    child.SetActive(false);
+                    Set(spin, hidden, child);
+                }
                 break;
             case "Prefabs/UI/Tutorials/Tutorial1":
                 go.AddComponent<Tutorial1>();

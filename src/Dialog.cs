@@ -36,7 +36,6 @@ public class Dialog : MonoBehaviour
 
     public virtual void Close()
     {
-        AudioManager.Instance.PlayAudioEffect("button_click");
         Hide();
     }
 }

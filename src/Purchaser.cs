@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The store listener. Products by index: the shop's six (ShopConfig; the one with no coins is the
 /// no-ads item), then the three super-sale packs (SuperSaleConfig.Sales) at 6, 7 and 8. The callers
-/// show MaskDlg before buying or restoring; every outcome hides it again.
+/// show MaskDlg before buying; every outcome, and the end of a restore, hides it.
 /// </summary>
 public class Purchaser : MonoBehaviour, IStoreListener
 {

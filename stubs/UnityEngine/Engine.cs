@@ -42,7 +42,6 @@ namespace UnityEngine
             roots.Clear(); behaviours.Clear(); invokes.Clear(); routines.Clear(); destroyQueue.Clear();
             prefabs.Clear(); operations.Clear(); Exceptions.Clear(); Scenes.Clear();
             frame = 0; fixedStep = 0; time = 0f; pendingScene = null; buildingAssets = 0; cloning = 0;
-            Random.InitState(12345);
         }
 
         public static IEnumerable<GameObject> RootObjects { get { return roots.Where(r => !r.destroyed).ToList(); } }

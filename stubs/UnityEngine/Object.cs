@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's object model: Object, GameObject, Component, Behaviour,
 // MonoBehaviour, Transform and RectTransform, with Unity's lifecycle (driven by Engine.cs) and the
-// "lenient" lookups described in STANDIN.md (missing components and children are made on demand).
+// "lenient" lookups (missing components and children are made on demand).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -106,6 +106,8 @@ public class DailyTests : IDisposable
     public void ButterflyIsCollectedByItsWordOrAWordOverItsCellAndAHintRevealsItsCell()
     {
         StartAtMenu(d => d.IfDailyTutorialCompleted = true);
+        // A known butterfly path, on which the hint below completes no word.
+        UnityEngine.Random.InitState(12345);
         StartDaily();
         Animator wings = WordRegion.Instance.butterFly.GetComponent<Animator>();
         Player.Swipe(Harness.Data.CurrentButterflyWord);

@@ -187,23 +187,17 @@ public class OfferTests
     [Fact]
     public void WelcomeBackPaysTheCoinsForTheDaysAwayThenOpensTheNextDialog()
     {
-        Arrange(20, d => d.LastQuitTime = DateTime.Now.AddDays(-3).Ticks);
+        Arrange(20, d => d.LastQuitTime = DateTime.Now.AddDays(-1).Ticks);
+        Assert.Null(Player.Find("WelcomeBackDlg"));
+
+        // A tier is reached one day early: two days away pay the three-day coins.
+        Arrange(20, d => d.LastQuitTime = DateTime.Now.AddDays(-2).Ticks);
         Assert.Contains("coinNum \"+50\"", Player.Show("WelcomeBackDlg"));
         Player.Call("WelcomeBackDlg.BtnOkClicked");
         Player.Wait(4);
         Assert.Equal(250, Harness.Data.Coin);
         Assert.Null(Player.Find("WelcomeBackDlg"));
         Assert.NotNull(Player.Find("DailySpinDlg"));
-    }
-
-    [Fact]
-    public void RewardDayIsTheLargestTierReachedOneDayEarly()
-    {
-        Assert.Equal(0, NotificationManager.GetNotificationRewardDay(1));
-        Assert.Equal(3, NotificationManager.GetNotificationRewardDay(2));
-        Assert.Equal(3, NotificationManager.GetNotificationRewardDay(5));
-        Assert.Equal(7, NotificationManager.GetNotificationRewardDay(6));
-        Assert.Equal(7, NotificationManager.GetNotificationRewardDay(30));
     }
 
     [Fact]

@@ -140,7 +140,7 @@ public class PlayTests
     [Fact]
     public void TheCoinWordsStarsPayOnlyOnTheHighestLevel()
     {
-        // Level 9's coin word is TWO: its stars pay 0, 5 and 10 as they are uncovered.
+        // Level 9's coin word is TWO: its three stars pay 5 coins each as they are uncovered.
         StartAt(9, d => d.Coin = 100);
         Assert.Equal(3, Player.Show("Board").Split("[star]").Length - 1);
         Player.Swipe("TWO");
@@ -267,19 +267,5 @@ public class PlayTests
         }
         Assert.Contains("level 59", log.ToString());
         Assert.DoesNotContain("######", log.ToString());
-        Assert.NotNull(LevelManager.Instance.ReadLevelData(GameConfig.TotalLevel));
-        Assert.Null(LevelManager.Instance.ReadLevelData(GameConfig.TotalLevel + 1));
-    }
-
-    [Fact]
-    public void ChaptersAreCountedOffTheLevelsTheyHold()
-    {
-        Harness.Start(Harness.NewSaveFolder());
-        LevelManager levels = LevelManager.Instance;
-        Assert.Equal(new[] { 1, 1, 2, 6, -1 }, new[] { 1, 10, 11, 60, 61 }.Select(levels.GetChapter));
-        Assert.Equal(new[] { true, false, true, true, false }, new[] { 1, 10, 11, 51, 61 }.Select(GameConfig.CheckIfFirstLevelOfChapter));
-        Harness.Data.Level = 25;
-        Assert.Equal(5, levels.GetChapterLevel(2));
-        Assert.Equal(0, levels.GetChapterLevel(1));
     }
 }

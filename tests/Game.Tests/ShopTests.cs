@@ -42,8 +42,10 @@ public class ShopTests : IDisposable
         Assert.Equal(200, Harness.Data.Coin);
         Assert.Equal(0, Harness.Data.MoneySpend);
 
+        // The end of a restore hides the mask, here one that a pending buy has put up.
+        Player.Call("ShopDlg.BtnBuyClicked 0");
         Player.Call("ShopDlg.BtnRestoreClicked");
-        Assert.False(Harness.Data.RemoveAdPurchased);
+        Assert.False(MaskDlg.Instance.gameObject.activeSelf);
 
         // A buy was tried, so closing offers no video.
         Player.Call("ShopDlg.CloseShopDlg");

@@ -32,11 +32,13 @@ namespace ElbeLor.Pelnoro.Core
         /// <summary>The player's own "name" and "picture".</summary>
         private Dictionary<string, string> myData;
 
-        public static FacebookUtilities Instance { get; private set; }
+        private static FacebookUtilities instance;
+
+        public static FacebookUtilities Instance { get { return instance; } }
 
         private void Awake()
         {
-            Instance = this;
+            instance = this;
         }
 
         /// <summary>

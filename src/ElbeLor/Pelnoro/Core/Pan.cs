@@ -16,11 +16,13 @@ namespace ElbeLor.Pelnoro.Core
         public float radius = 1.2f;
         private Transform centerPoint;
 
-        public static Pan Instance { get; private set; }
+        private static Pan instance;
+
+        public static Pan Instance { get { return instance; } }
 
         void Awake()
         {
-            Instance = this;
+            instance = this;
             centerPoint = transform.Find("CenterPoint");
         }
 

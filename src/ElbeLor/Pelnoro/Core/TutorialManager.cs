@@ -14,11 +14,13 @@ namespace ElbeLor.Pelnoro.Core
         private static readonly int[] ProgressAfter = { 0, 2, 4, 5, 6 };
         private GameObject current;
 
-        public static TutorialManager Instance { get; private set; }
+        private static TutorialManager instance;
+
+        public static TutorialManager Instance { get { return instance; } }
 
         void Awake()
         {
-            Instance = this;
+            instance = this;
         }
 
         private int CurrentTutorial

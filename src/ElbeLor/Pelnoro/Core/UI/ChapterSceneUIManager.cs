@@ -8,11 +8,13 @@ namespace ElbeLor.Pelnoro.Core.UI
     /// </summary>
     public class ChapterSceneUIManager : MonoBehaviour
     {
-        public static ChapterSceneUIManager Instance { get; private set; }
+        private static ChapterSceneUIManager instance;
+
+        public static ChapterSceneUIManager Instance { get { return instance; } }
 
         void Awake()
         {
-            Instance = this;
+            instance = this;
             transform.SetParent(GameObject.Find("UI").transform, false);
             gameObject.SetActive(false);
         }

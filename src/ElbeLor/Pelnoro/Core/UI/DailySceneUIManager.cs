@@ -12,11 +12,13 @@ namespace ElbeLor.Pelnoro.Core.UI
         public Image coinImg;
         public Text coinLabel;
 
-        public static DailySceneUIManager Instance { get; private set; }
+        private static DailySceneUIManager instance;
+
+        public static DailySceneUIManager Instance { get { return instance; } }
 
         void Awake()
         {
-            Instance = this;
+            instance = this;
             transform.SetParent(GameObject.Find("UI").transform, false);
             gameObject.SetActive(false);
         }
