@@ -11,6 +11,11 @@ public class DailySceneManager : MonoBehaviour
 
         DailySceneUIManager.Instance.ShowUI();
 
+        if (!UserData.Instance.GetService().IfDailyUITutorialCompleted)
+        {
+            Instantiate(Resources.Load(PrefabRes.TutorialDailyUI));
+        }
+
         Transition.Instance.gameObject.GetComponent<Transition>().PlayFadeInAnim();
     }
 

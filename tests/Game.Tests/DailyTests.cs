@@ -156,6 +156,9 @@ public class DailyTests : IDisposable
         Player.Wait(3);
         Assert.Equal(coins + GameConfig.Prices[GameConfig.DailyReward], Harness.Data.Coin);
         Assert.Equal("DailyScene", Harness.Scene);
+        // The first visit shows the daily screen's tutorial until it is finished.
+        Player.Call("TutorialDailyUI.FinishTutorial");
+        Assert.True(Harness.Data.IfDailyUITutorialCompleted);
         // Only the daily canvas is up, its label showing the coins; the win is saved on pause and quit.
         Assert.Equal("UI\n  DailySceneUI(Clone)\n    coinImg [sprite]\n    coinLabel \"" + Harness.Data.Coin
             + "\"\n  Dialogs(Clone)\n  TutorialManager(Clone)\n", Player.Show("MyGame/UI").Replace("\r", ""));
@@ -173,6 +176,7 @@ public class DailyTests : IDisposable
         Player.Call("GameSettingDlg.BtnDailyChallengeBonusClicked");
         Player.Wait(2);
         Assert.Equal("DailyScene", Harness.Scene);
+        Assert.Null(Player.Find("TutorialDailyUI(Clone)"));
         Player.Key(KeyCode.Escape);
         Player.Wait(2);
         Assert.Equal("MainScene", Harness.Scene);
