@@ -73,8 +73,9 @@ public static class NotificationManager
     {
         Debug.Log("RegisterHintNotifications "+delayDay);
         Debug.Log("System.DateTime.Now.Hour "+System.DateTime.Now.Hour);
-        // The hint is only scheduled before 18:00, so today's 18:30 is still ahead.
-        if (System.DateTime.Now.Hour < 18)
+        // The hint is only scheduled before 18:00, so today's 18:30 is still ahead, and only while
+        // a level is left to play: past the last level there is no level data to hint from.
+        if (System.DateTime.Now.Hour < 18 && UserData.Instance.GetService().Level <= GameConfig.TotalLevel)
         {
             LevelData levelData = LevelManager.Instance.ReadLevelData(UserData.Instance.GetService().Level);
             // Hints the first answer of the current level not yet filled; one notification, then

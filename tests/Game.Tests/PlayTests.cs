@@ -187,6 +187,8 @@ public class PlayTests
         Player.Wait(4);
         Assert.NotNull(Player.Find("MoreComingDlg"));
         Assert.True(Harness.Data.AllLevelPassed);
+        Player.Quit();
+        Assert.Contains(NotificationHelper.Scheduled, n => n.id == 20001);
     }
 
     [Fact]
