@@ -31,7 +31,7 @@ public class Analysis : MonoBehaviour {
     {
         string url = NetworkConfig.UploadLevelEnterURL + "?level=" + lv;
         Debug.Log("SubmitStartLevel url " + url);
-        var www = UnityWebRequest.Get(url);
+        using var www = UnityWebRequest.Get(url);
         yield return www.Send();
         string rawData = www.downloadHandler.text;
         // Only an exact "success" body counts as accepted; network errors, any other body or extra

@@ -137,7 +137,9 @@ public class DialogManager : MonoBehaviour {
 	/// <param name="name">Name.</param>
 	public void HideDialog(string name)
 	{
-		(dialogInstances[name].GetComponent(name) as Dialog).Hide();
+		// The tutorial dialogs share the TutorialDlg component, as in ShowDialog.
+		string type = name == "HowToPlayTutorialDlg1" || name == "HowToPlayTutorialDlg2" || name == "HintShuffleTutorialDlg" || name == "CoinWordTutorialDlg" ? "TutorialDlg" : name;
+		(dialogInstances[name].GetComponent(type) as Dialog).Hide();
 	}
 	/// <summary>
 	/// Closes all dialogs.

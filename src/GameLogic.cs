@@ -406,8 +406,8 @@ public class GameLogic : MonoBehaviour
         
         // Elapsed seconds since the last rate prompt. When RateTimeStamp is zero, the elapsed time
         // counts from the start of DateTime ticks and is huge, so the three-day test passes at
-        // once. The cast to int can overflow for such spans.
-        int difference = (int)((System.DateTime.Now.Ticks - UserData.Instance.GetService().RateTimeStamp) / Constants.TicksToSeconds);
+        // once.
+        long difference = (System.DateTime.Now.Ticks - UserData.Instance.GetService().RateTimeStamp) / Constants.TicksToSeconds;
 
         //on the first level of a chapter show the rate dialog again after 3 days if the player hasnt rated
         if(GameConfig.CheckIfFirstLevelOfChapter(lv) && difference > Constants.ThreeDaySecs)
@@ -479,9 +479,8 @@ public class GameLogic : MonoBehaviour
             UserData.Instance.GetService().RateTimeStamp = System.DateTime.Now.Ticks;
             Debug.Log(" save time stamp " + UserData.Instance.GetService().RateTimeStamp);
 
-            // RateLevel is set after the save, so it is only written to storage by a later save.
-            UserData.Instance.Save();
             UserData.Instance.GetService().RateLevel = UserData.Instance.GetService().Level;
+            UserData.Instance.Save();
             Timer.Schedule(this, 0.68f, () =>
             {
                 DialogManager.Instance.ShowDialog("HavingFunDlg");

@@ -112,16 +112,16 @@ public class InitGame : MonoBehaviour
 
     IEnumerator CheckVersion()
     {
-        UnityWebRequest www = UnityWebRequest.Get(NetworkConfig.GetVersionURL);
+        using UnityWebRequest www = UnityWebRequest.Get(NetworkConfig.GetVersionURL);
         // Nothing checks for a network error, so a failed request falls through to the text checks
         // below.
         yield return www.Send();
 
         var rawData = www.downloadHandler.text;
         
-        // Expected format is "version#force#text"; fewer than three fields or a non-numeric
-        // version makes Parse or the index throw and ends the coroutine early.
-        if (rawData != null && rawData != string.Empty && rawData != "null") {
+        // Expected format is "version#force#text"; any other body leaves the update flags as
+        // they are.
+        if (rawData != null && rawData != string.Empty && rawData != "null" && System.Text.RegularExpressions.Regex.IsMatch(rawData, @"^\d+#\d+#")) {
             string[] version_data = rawData.Split('#');
             int newVersion = int.Parse(version_data[0]);
             int forceUpdate = int.Parse(version_data[1]);

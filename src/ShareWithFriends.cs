@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using ElbeLor.Pelnoro.Core;
 using UnityEngine.UI;
@@ -18,14 +19,15 @@ public class ShareWithFriends : MonoBehaviour
     public void Share()
     {
         // This only captures and saves; sending is done by ShareImage.
-        CaptureScreenShot();
+        StartCoroutine(CaptureScreenShot());
     }
 
     /// <summary>
-    /// Copies the whole screen into an RGB texture with no mipmaps.
+    /// Copies the whole screen, once the frame is drawn, into an RGB texture with no mipmaps.
     /// </summary>
-    void CaptureScreenShot()
+    IEnumerator CaptureScreenShot()
     {
+        yield return new WaitForEndOfFrame();
         Texture2D tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         if (tex != null)
         {
@@ -37,6 +39,7 @@ public class ShareWithFriends : MonoBehaviour
                 Debug.Log("Texture got");
                 SaveTextureToFile(tex, "text.png");
             }
+            Destroy(tex);
         }
     }
 
@@ -50,6 +53,7 @@ public class ShareWithFriends : MonoBehaviour
         // The name has one-second precision, so two captures in the same second write the same
         // file and the last one wins.
         File.WriteAllBytes(filePath, bytes);
+        destination = filePath;
     }
 
     /// <summary>
@@ -60,7 +64,7 @@ public class ShareWithFriends : MonoBehaviour
         AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
         AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
         intentObject.Call<AndroidJavaObject>("setAction",
-            intentClass.GetStatic<string>("ACTION_SEND_MULTIPLE"));
+            intentClass.GetStatic<string>("ACTION_SEND"));
         // A later setType call replaces this type with image/jpeg.
         intentObject.Call<AndroidJavaObject>("setType", "*/*");
         intentObject.Call<AndroidJavaObject>("putExtra",

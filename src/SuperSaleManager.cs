@@ -55,9 +55,7 @@ public class SuperSaleManager
             {
                 UserData.Instance.GetService().SaleStartTimeStamp = DateTime.Now.Ticks;
                 UserData.Instance.GetService().SuperSaleType = GetSaleType();
-                // GetSaleType is called again here, so the logged type can differ from the stored
-                // one.
-                Debug.Log("start super sale, type" + GetSaleType());
+                Debug.Log("start super sale, type" + UserData.Instance.GetService().SuperSaleType);
             }
             else
             {

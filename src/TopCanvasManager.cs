@@ -71,7 +71,7 @@ public class TopCanvasManager : MonoBehaviour {
                 // Each coin gets its own depth: coin i sits at z = -0.05 * (coinNum - i - 1), so
                 // with coinNum 3 the z values are -0.1, -0.05 and 0, and later coins draw behind
                 // earlier ones.
-                targetPos = new Vector3(targetPos.x, targetPos.y, -0.05f * (coinNum - (i + 1)));
+                Vector3 coinTargetPos = new Vector3(targetPos.x, targetPos.y, -0.05f * (coinNum - (i + 1)));
 
                 // Only the last coin carries the reward, so the balance is credited once per call
                 // however many coins fly.
@@ -79,7 +79,7 @@ public class TopCanvasManager : MonoBehaviour {
                 coin.GetComponentInChildren<Animator>().enabled = true;
                 // Coins first scatter up to 0.6 units from the start in x and y for 0.4 seconds,
                 // then fly to the target.
-                var coinAnimTween = coin.transform.DOMove(coinMidVector, 0.4F, false).OnComplete(()=>StartCoinFly(coin, targetPos, reward));
+                var coinAnimTween = coin.transform.DOMove(coinMidVector, 0.4F, false).OnComplete(()=>StartCoinFly(coin, coinTargetPos, reward));
 
             }
         });
@@ -192,7 +192,7 @@ public class TopCanvasManager : MonoBehaviour {
 				played = true;
 				Destroy (wordTip);
 			}
-			wordTip.GetComponent<Image> ().color = Color.Lerp (new Color (255f, 255f, 255f, 1f), new Color (255f, 255f, 255f, 0f), t);
+			wordTip.GetComponent<Image> ().color = Color.Lerp (new Color (wordTip.GetComponent<Image> ().color.r, wordTip.GetComponent<Image> ().color.g, wordTip.GetComponent<Image> ().color.b, 1f), new Color (wordTip.GetComponent<Image> ().color.r, wordTip.GetComponent<Image> ().color.g, wordTip.GetComponent<Image> ().color.b, 0f), t);
 			wordTip.GetComponentInChildren<Text> ().color = Color.Lerp (new Color (wordTip.GetComponentInChildren<Text> ().color.r, wordTip.GetComponentInChildren<Text> ().color.g, wordTip.GetComponentInChildren<Text> ().color.b, 1f), new Color (wordTip.GetComponentInChildren<Text> ().color.r, wordTip.GetComponentInChildren<Text> ().color.g, wordTip.GetComponentInChildren<Text> ().color.b, 0f), t);
 			yield return new WaitForFixedUpdate();
 			a = a + 0.1f;

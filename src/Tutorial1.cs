@@ -69,10 +69,12 @@ public class Tutorial1 : MonoBehaviour
         {
             ShowStepTwo();
         }
-
-        // Starts the endless loop LineEmerge, HandEmerge, HandMove, HandMoveStep2, HandVanish,
-        // LineVanish, then LineEmerge again.
-        LineEmerge();
+        else
+        {
+            // Starts the endless loop LineEmerge, HandEmerge, HandMove, HandMoveStep2, HandVanish,
+            // LineVanish, then LineEmerge again; ShowStepTwo starts it itself.
+            LineEmerge();
+        }
     }
 
     private void OnEnable()

@@ -59,7 +59,8 @@ public class TutorialRewardVideo : MonoBehaviour
         InfoPanel.SetActive(false);
         BtnRewardVideo.SetActive(true);
         Arrow.SetActive(true);
-        // Starts a second looping tween on the arrow; Start has already started one.
+        // Start has already started the arrow's loop, so it is killed before this one starts.
+        DOTween.Kill(Arrow.transform);
         Arrow.transform.DOLocalMoveX(190, 0.6f).SetLoops(-1, LoopType.Yoyo);
     }
 

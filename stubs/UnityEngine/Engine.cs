@@ -73,6 +73,7 @@ namespace UnityEngine
             Resume(r => (r.kind == Wait.Frame && r.waitFrame < frame) || (r.kind == Wait.Time && r.until <= time + 1e-6f)
                 || (r.kind == Wait.Operation && r.operation.isDone));
             foreach (var op in operations.ToList()) op.Step();
+            Resume(r => r.kind == Wait.EndOfFrame);
             if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadSceneNow(s); }
             foreach (var d in destroyQueue.ToList())
                 if (d.Key <= time + 1e-6f) { destroyQueue.Remove(d); DestroyNow(d.Value); }
@@ -307,7 +308,7 @@ namespace UnityEngine
 
         // ------------------------------------------------------------------ coroutines
 
-        private enum Wait { Frame, Time, Fixed, Operation }
+        private enum Wait { Frame, Time, Fixed, Operation, EndOfFrame }
 
         private class Routine
         {
@@ -364,6 +365,7 @@ namespace UnityEngine
                 if (y is IEnumerator nested) { r.stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) { r.kind = Wait.Time; r.until = time + w.seconds; }
                 else if (y is WaitForFixedUpdate) { r.kind = Wait.Fixed; r.waitStep = fixedStep; }
+                else if (y is WaitForEndOfFrame) r.kind = Wait.EndOfFrame;
                 else if (y is AsyncOperation op) { r.kind = Wait.Operation; r.operation = op; }
                 else { r.kind = Wait.Frame; r.waitFrame = frame; }
                 return;
@@ -494,6 +496,9 @@ namespace UnityEngine
     }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    /// <summary>Resumes after this frame's updates and coroutines, where Unity has drawn the frame.</summary>
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public class AsyncOperation : YieldInstruction
     {

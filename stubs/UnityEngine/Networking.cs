@@ -28,7 +28,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -47,6 +47,9 @@ namespace UnityEngine.Networking
             Engine.operations.Add(op);
             return op;
         }
+
+        /// <summary>Lets go of the response it holds.</summary>
+        public void Dispose() { downloadHandler.data = new byte[0]; }
 
         [Obsolete("Use SendWebRequest")]
         public AsyncOperation Send() { return SendWebRequest(); }

@@ -191,6 +191,12 @@ public class DailyTests : IDisposable
         Assert.True(Player.Find("Dialogs/DailyCompleteDlg") != null);
         Assert.Equal("MainScene", Harness.Scene);
 
+        // A stored login month in a later year than today's is not played either.
+        StartAtMenu(d => { d.LastLoginTime = DateTime.Today.Ticks; d.LastLoginYear = DateTime.Today.Year + 1; });
+        StartDaily();
+        Assert.True(Player.Find("Dialogs/DailyCompleteDlg") != null);
+        Assert.Equal("MainScene", Harness.Scene);
+
         File.Delete(today);
         StartAtMenu(d => { });
         StartDaily();
@@ -242,6 +248,7 @@ public class DailyTests : IDisposable
             d.ButterflyNum = 4;
             d.BeanNum = 3;
             d.DailyBonusClaimed[0] = true;
+            d.MonthlyProgress.Add(1);
             d.LastLoginTime = DateTime.Today.AddDays(-1).Ticks;
             d.LastLoginYear = DateTime.Today.Year;
             d.LastLoginMonth = DateTime.Today.Month;
@@ -252,6 +259,7 @@ public class DailyTests : IDisposable
         Assert.Equal(0, data.ButterflyNum);
         Assert.Equal(3, data.BeanNum);
         Assert.True(data.DailyBonusClaimed[0]);
+        Assert.Equal(new[] { 1 }, data.MonthlyProgress);
         Assert.Equal(DateTime.Today.Ticks, data.LastLoginTime);
 
         DateTime lastMonth = DateTime.Today.AddMonths(-1);
@@ -260,6 +268,7 @@ public class DailyTests : IDisposable
         Assert.False(data.IfDailyCompleted);
         Assert.Equal(0, data.BeanNum);
         Assert.False(data.DailyBonusClaimed[0]);
+        Assert.Empty(data.MonthlyProgress);
         Assert.Equal(DateTime.Today.Month, data.LastLoginMonth);
         Assert.Equal(DateTime.Today.Year, data.LastLoginYear);
     }

@@ -202,6 +202,8 @@ public class FacebookTests : IDisposable
         Player.Tap("InviteFriendsDlg/selectAll");
         Player.Call("InviteFriendsDlg.ToggleAll");
         Assert.Contains("invite-200003 (off)", Player.Show("InviteFriendsDlg"));
+        // A friend checked by hand stays invited when select-all comes back on.
+        Player.Tap("InviteFriendsDlg/slideArea/invite-200003");
         Player.Tap("InviteFriendsDlg/selectAll");
         Player.Call("InviteFriendsDlg.ToggleAll");
         Player.Call("InviteFriendsDlg.BtnSendInvitationClicked");

@@ -264,7 +264,7 @@ public class OfferTests
         WinLevelTen();
         Player.Call("HavingFunDlg.BtnNoClicked");
         Player.Call("ContactUsDlg.BtnSendClicked");
-        Assert.Contains(Application.OpenedURLs, u => u.StartsWith("mailto:" + GeneralConfig.ContactUsEmail) && u.Contains("Game+Version%3A+" + Application.version));
+        Assert.Contains(Application.OpenedURLs, u => u.StartsWith("mailto:" + GeneralConfig.ContactUsEmail) && u.Contains("Game%20Version%3A%20" + Application.version));
         Assert.Null(Player.Find("ContactUsDlg"));
     }
 

@@ -85,8 +85,10 @@ namespace ElbeLor.Pelnoro.Core
         /// </summary>
         IEnumerator GetTextureByUrl(Image img, string url)
         {
-            UnityWebRequest www = UnityWebRequestTexture.GetTexture(url);
+            using UnityWebRequest www = UnityWebRequestTexture.GetTexture(url);
             yield return www.SendWebRequest();
+            // A failed download leaves the picture as it was.
+            if (!string.IsNullOrEmpty(www.error)) yield break;
             Texture2D texture = DownloadHandlerTexture.GetContent(www);
             Sprite pic = Sprite.Create(texture, new Rect(Vector2.zero, new Vector2(texture.width, texture.height)), new Vector2(.5f, .5f));
             img.sprite = pic;
@@ -115,9 +117,6 @@ namespace ElbeLor.Pelnoro.Core
 
             Debug.Log("DateTime.Today.Ticks " + DateTime.Today.Ticks);
             Debug.Log("DateTime.UtcNow.Ticks " + DateTime.UtcNow.Ticks);
-
-            // This runs on every call, before any date check.
-            UserData.Instance.GetService().MonthlyProgress.Clear();
 
             // The stored time is later than now, for example after the clock was set back. Only
             // challenge data is cleared, and LastLoginTime is neither changed nor saved here.
@@ -216,7 +215,7 @@ namespace ElbeLor.Pelnoro.Core
 
         public string EscapeUrl(string str)
         {
-            return WWW.EscapeURL(str);
+            return WWW.EscapeURL(str).Replace("+", "%20");
         }
 
         public string GetCurrentTimeZone()

@@ -116,7 +116,7 @@ public class LevelManager:MonoBehaviour
         {
             return true;
         }
-        else if (baseArryList.Count == 0)
+        else if (baseArryList.Count == 0 && retVal)
         {
             return true;
         }

@@ -188,13 +188,13 @@ namespace ElbeLor.Pelnoro.Core.UI
                         0.6f,
                         int.Parse(info["REWARD_NUM"]),
                         3);
-                    string callback = string.Empty;
+                    string callback = "StretchItem";
                     // Achievement keys must be integer strings; the next tier of the same chain is
                     // expected at key + 1.
                     string nextKey = (int.Parse(key) + 1).ToString();
                     Dictionary<string, string> nextInfo = new Dictionary<string, string>();
-                    // When key + 1 exists but has a different TYPE, callback stays empty and the
-                    // row only slides without a follow-up.
+                    // When key + 1 exists but has a different TYPE, the chain has ended too and the
+                    // row collapses.
                     if (AchievementManager.Instance.CurrentAchievementInfos.TryGetValue(nextKey, out nextInfo))
                     {
                         if (nextInfo["TYPE"] == info["TYPE"])

@@ -102,7 +102,7 @@ namespace ElbeLor.Pelnoro.Core.UI
             // valid.
             int messageCount = messageList.Count;
             TopCanvasManager.Instance.ShowRewardCoin(collectAll.gameObject.transform.position, Functions.Instance.GetCurrentCoinImage().transform.position, 0, 0, 3);
-            Umeng.GA.Bonus(GameConfig.Prices[GameConfig.DailyReward], Umeng.GA.BonusSource.Source10);
+            Umeng.GA.Bonus(GameConfig.Prices[GameConfig.SendGiftReward] * messageCount, Umeng.GA.BonusSource.Source10);
             for (int i = 0; i < messageCount; i++)
             {
                 FacebookUtilities.Instance.DeleteRequest(messageList[i].name);

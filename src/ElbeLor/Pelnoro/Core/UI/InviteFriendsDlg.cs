@@ -136,9 +136,9 @@ namespace ElbeLor.Pelnoro.Core.UI
         public void ToggleAll()
         {
             Debug.Log("ToggleAll"+selectAll.isOn.ToString());
-            // The list is emptied first. Ids come back only through the onValueChanged calls of
-            // toggles that flip.
-            selectedFriendsList.Clear();
+            // Turning off empties the list; turning on keeps the rows already on, and the rows that
+            // flip on come back through their onValueChanged calls.
+            if (!selectAll.isOn) selectedFriendsList.Clear();
             AudioManager.Instance.PlayAudioEffect("button");
             for (int j = 0; j < invitableFriendItemList.Count; j++)
             {

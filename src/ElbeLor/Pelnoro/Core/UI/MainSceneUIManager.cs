@@ -375,7 +375,7 @@ namespace ElbeLor.Pelnoro.Core.UI
             {
                 // Play is offered only if the stored last-login month/year is not later than
                 // today.
-                if (UserData.Instance.GetService().LastLoginYear > System.DateTime.Today.Year ||
+                if (UserData.Instance.GetService().LastLoginYear < System.DateTime.Today.Year ||
                     ((UserData.Instance.GetService().LastLoginMonth <= System.DateTime.Today.Month) && UserData.Instance.GetService().LastLoginYear <= System.DateTime.Today.Year))
                 {
                     // MonthlyProgress holds the days of the month already played; a day already in
