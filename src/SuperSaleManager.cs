@@ -83,7 +83,7 @@ public class SuperSaleManager
                 UserData.Instance.GetService().SaleStartTimeStamp = DateTime.Now.Ticks;
                 UserData.Instance.GetService().SuperSaleType = GetSaleType();
                 UserData.Instance.GetService().SaleCDStartTimeStamp = 0;
-                Debug.Log("start super sale, type" + GetSaleType());
+                Debug.Log("start super sale, type" + UserData.Instance.GetService().SuperSaleType);
             }
         }
     }
