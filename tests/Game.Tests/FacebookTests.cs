@@ -92,6 +92,14 @@ public class FacebookTests : IDisposable
         Assert.Equal(115, Harness.Data.Coin);
         Assert.Equal(1, Harness.Data.ExtraWordLevel);
         Assert.False(Shown("PrizeDlg"));
+
+        // A share before the box is full again pays nothing.
+        Player.Call("GameSceneUIManager.PrizeBtnClicked");
+        Player.Call("PrizeDlg.BtnShareClicked");
+        Player.Wait(5);
+        Assert.Equal(115, Harness.Data.Coin);
+        Assert.Equal(0, Harness.Data.LevelExtraWordFound);
+        Assert.Equal(1, Harness.Data.ExtraWordLevel);
     }
 
     [Fact]

@@ -137,12 +137,25 @@ public class OfferTests
         WithWeights(new[] { 0, 0, 0, 1, 0, 0 }, () =>
         {
             Arrange(50);
-            Assert.Contains("hint by 60% off for an hour", Spin());
+            Player.Call("MainSceneUIManager.BtnSpinClicked");
+            Player.Call("DailySpinDlg.BtnClicked");
+            Player.Wait(7);
+            Player.Call("DailySpinDlg.BtnClicked");
+            Assert.Contains("hint by 60% off for an hour", Player.Show("DailySpinDlg/info"));
+            // With the video offered, the close button only closes.
+            Player.Tap("DailySpinDlg/close");
+            Player.Tap("DailySpinDlg/close");
+            Assert.Equal(Constants.HintDiscountDuration, Harness.Data.HintDiscountDuration);
             Player.Call("MainSceneUIManager.PlayBtnClicked");
             Player.Wait(3);
             Assert.Contains("discountedPrice \"10\"", Player.Show("GameSceneUI"));
             Assert.Contains("discountTime \"59:", Player.Show("GameSceneUI/discountTime"));
 
+            // A sale that ends on the game screen leaves the countdown running.
+            Harness.Data.SaleStartTimeStamp = DateTime.Now.AddSeconds(-SuperSaleConfig.SuperSaleTime).Ticks;
+            Player.Call("GameSceneUIManager.SuperSaleBtnClicked");
+            Player.Wait(2);
+            Assert.Null(Player.Find("GameSceneUI/superSaleBtn"));
             Harness.Data.HintDiscountInitTime = DateTime.Now.AddHours(-1).Ticks;
             Player.Wait(1.5f);
             Assert.Contains("discountedPrice \"25\"", Player.Show("GameSceneUI"));

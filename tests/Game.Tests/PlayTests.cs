@@ -119,6 +119,7 @@ public class PlayTests
         Assert.Equal(0, Harness.Data.Coin);
         Assert.Equal(2, Board().Count(char.IsLower));
         Assert.NotNull(Player.Find("ShopDlg"));
+        Assert.Equal(2, Harness.Data.HintUsed);
     }
 
     [Fact]

@@ -254,12 +254,17 @@ namespace ElbeLor.Pelnoro.Core.UI
                     UserData.Instance.Save();
                     GameSceneUIManager.Instance.UpdateHintPrice();
                     // ToggleButtonClick(false) above disabled close. It is re-enabled only when
-                    // the video option is offered.
+                    // the video option is offered, and then it only closes.
                     if (!UserData.Instance.GetService().RewardSpinUsed && ElbeLorAdManager.Instance.IsRewardVideoLoaded())
                     {
                         this.close.GetComponent<UnityEngine.UI.Button>().interactable = true;
                         this.buttonWatchVid.SetActive(true);
                         this.button.SetActive(false);
+                        this.close.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
+                        this.close.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
+                        {
+                            this.Close();
+                        });
                     }
                     else
                     {

@@ -137,8 +137,7 @@ namespace ElbeLor.Pelnoro.Core.UI
 
             ShowRewardVideoBtn();
 
-            // Both pollers run once a second after a 0.2 s delay. A CancelInvoke in
-            // UpdateSuperSale stops them as well.
+            // Both pollers run once a second after a 0.2 s delay.
             InvokeRepeating("UpdateVideo", 0.2f, 1f);
             InvokeRepeating("UpdateHint", 0.2f, 1f);
 
@@ -222,8 +221,7 @@ namespace ElbeLor.Pelnoro.Core.UI
                     }
 
                     superSaleBtn.SetActive(true);
-                    // This poller cancels itself, together with every other invoke on this
-                    // component, once the sale ends.
+                    // This poller cancels itself once the sale ends.
                     InvokeRepeating("UpdateSuperSale", 0.2f, 1f);
                 }
                 else
@@ -537,6 +535,8 @@ namespace ElbeLor.Pelnoro.Core.UI
                 GameSceneUIManager.instance.coinLabel.text = UserData.Instance.GetService().Coin.ToString();
 
                 WordRegion.Instance.ShowHint();
+
+                AchievementManager.Instance.AchievementProgressForward(Constants.TypeHintUsed, 1);
             }
             else
             {
@@ -546,7 +546,6 @@ namespace ElbeLor.Pelnoro.Core.UI
             }
 
 
-            AchievementManager.Instance.AchievementProgressForward(Constants.TypeHintUsed, 1);
 
 
         }
@@ -635,9 +634,8 @@ namespace ElbeLor.Pelnoro.Core.UI
             {
 
                 superSaleBtn.SetActive(false);
-                // CancelInvoke with no argument stops UpdateVideo and UpdateHint too, not just
-                // this poller.
-                CancelInvoke();
+                // Only this poller stops; UpdateVideo and UpdateHint keep running.
+                CancelInvoke("UpdateSuperSale");
             }
 
 

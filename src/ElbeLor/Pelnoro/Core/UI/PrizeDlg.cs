@@ -101,8 +101,8 @@ namespace ElbeLor.Pelnoro.Core.UI
         }
 
         /// <summary>
-        /// Pays the share bonus only while the dialog is still showing, so a late success event
-        /// cannot pay out.
+        /// Pays the share bonus only while the dialog is still showing a full box, so a late
+        /// success event or a share before the box is full cannot pay out.
         /// </summary>
         private void ShareLinkSucc()
         {
@@ -114,7 +114,10 @@ namespace ElbeLor.Pelnoro.Core.UI
                 Functions.Instance.UmengAnalysis("ShareExtraWord");
 
 
-                GivePrize(true);
+                if (rewardAvailable)
+                {
+                    GivePrize(true);
+                }
                 Close();
             }
 
