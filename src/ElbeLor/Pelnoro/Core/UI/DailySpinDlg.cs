@@ -137,9 +137,9 @@ namespace ElbeLor.Pelnoro.Core.UI
                     rewardText.gameObject.SetActive(true);
                     rewardText.text = "1 Hour";
                     discountText.gameObject.SetActive(true);
-                    // num is the percent off. With num 20 and a hint price of 100 this shows (80 /
-                    // 100) * 100 = 80.
-                    discountText.text = (((100 - DailySpinConfig.Rewards[i]["num"]) / 100f) * GameConfig.Prices[GameConfig.HintPrice]).ToString();
+                    // num is the percent off. With num 20 and a hint price of 100 this shows 100 *
+                    // 80 / 100 = 80, rounded down as the hint is charged.
+                    discountText.text = (GameConfig.Prices[GameConfig.HintPrice] * (100 - DailySpinConfig.Rewards[i]["num"]) / 100).ToString();
                 }
 
                 // SetNativeSize resets sizeDelta to the sprite size, so the 1.85 shrink must come

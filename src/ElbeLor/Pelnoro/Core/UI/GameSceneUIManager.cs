@@ -280,9 +280,9 @@ namespace ElbeLor.Pelnoro.Core.UI
             else
             {
                 UnityEngine.Debug.Log(UserData.Instance.GetService().HintDiscountAmount);
-                // The discount is a percentage, so the display uses float math. For example, price
-                // 100 and discount 20 give 0.8 * 100 = 80.
-                discountedPrice.text = (((100 - UserData.Instance.GetService().HintDiscountAmount) / 100.0f) * GameConfig.Prices[GameConfig.HintPrice]).ToString();
+                // The discount is a percentage, rounded down as in HintBtnClicked. For example,
+                // price 100 and discount 20 give 100 * 80 / 100 = 80.
+                discountedPrice.text = (GameConfig.Prices[GameConfig.HintPrice] * (100 - UserData.Instance.GetService().HintDiscountAmount) / 100).ToString();
                 discountTime.gameObject.SetActive(true);
             }
         }
@@ -344,7 +344,7 @@ namespace ElbeLor.Pelnoro.Core.UI
 
         public void UpdateHintPrice()
         {
-            discountedPrice.text = (((100 - UserData.Instance.GetService().HintDiscountAmount) / 100.0f) * GameConfig.Prices[GameConfig.HintPrice]).ToString();
+            discountedPrice.text = (GameConfig.Prices[GameConfig.HintPrice] * (100 - UserData.Instance.GetService().HintDiscountAmount) / 100).ToString();
         }
 
         public void HideUI()
@@ -813,7 +813,7 @@ namespace ElbeLor.Pelnoro.Core.UI
 
         }
 
-        void FixedUpdate()
+        void Update()
         {
 
             if (this.gameObject.activeSelf)
@@ -836,7 +836,7 @@ namespace ElbeLor.Pelnoro.Core.UI
                     else
                     {
 
-                        idleTime += UnityEngine.Time.fixedDeltaTime;
+                        idleTime += UnityEngine.Time.deltaTime;
 
                     }
 

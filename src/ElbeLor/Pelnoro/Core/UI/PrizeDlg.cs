@@ -297,8 +297,9 @@ namespace ElbeLor.Pelnoro.Core.UI
             EventManager.Instance.StopListening(Constants.CoinFlyComplete, coinFly);
             EventManager.Instance.StopListening(Constants.ShareLinkFailed, shareLinkFail);
             EventManager.Instance.StopListening(Constants.ShareLinkSuccess, shareLinkSucc);
-            // Puts the box coin back to hidden and at its start position, so the next Show plays
-            // the rise from the same place.
+            // Stops the box coin's tweens and puts it back to hidden and at its start position,
+            // so the next Show plays the rise from the same place.
+            DOTween.Kill(BoxCoin.transform, false);
             BoxCoin.transform.localScale = Vector3.zero;
             BoxCoin.transform.localPosition = boxCoinInitPos;
             BoxCoin.SetActive(false);
