@@ -137,9 +137,9 @@ namespace ElbeLor.Pelnoro.Core.UI
                     rewardText.gameObject.SetActive(true);
                     rewardText.text = "1 Hour";
                     discountText.gameObject.SetActive(true);
-                    // num is the percent off. With num 20 and a hint price of 100 this shows (80 /
-                    // 100) * 100 = 80.
-                    discountText.text = (((100 - DailySpinConfig.Rewards[i]["num"]) / 100f) * GameConfig.Prices[GameConfig.HintPrice]).ToString();
+                    // num is the percent off. With num 20 and a hint price of 100 this shows 100 *
+                    // 80 / 100 = 80, rounded down as the hint is charged.
+                    discountText.text = (GameConfig.Prices[GameConfig.HintPrice] * (100 - DailySpinConfig.Rewards[i]["num"]) / 100).ToString();
                 }
 
                 // SetNativeSize resets sizeDelta to the sprite size, so the 1.85 shrink must come
@@ -254,12 +254,17 @@ namespace ElbeLor.Pelnoro.Core.UI
                     UserData.Instance.Save();
                     GameSceneUIManager.Instance.UpdateHintPrice();
                     // ToggleButtonClick(false) above disabled close. It is re-enabled only when
-                    // the video option is offered.
+                    // the video option is offered, and then it only closes.
                     if (!UserData.Instance.GetService().RewardSpinUsed && ElbeLorAdManager.Instance.IsRewardVideoLoaded())
                     {
                         this.close.GetComponent<UnityEngine.UI.Button>().interactable = true;
                         this.buttonWatchVid.SetActive(true);
                         this.button.SetActive(false);
+                        this.close.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
+                        this.close.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
+                        {
+                            this.Close();
+                        });
                     }
                     else
                     {

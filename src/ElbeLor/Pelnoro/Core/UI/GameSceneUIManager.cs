@@ -137,8 +137,7 @@ namespace ElbeLor.Pelnoro.Core.UI
 
             ShowRewardVideoBtn();
 
-            // Both pollers run once a second after a 0.2 s delay. A CancelInvoke in
-            // UpdateSuperSale stops them as well.
+            // Both pollers run once a second after a 0.2 s delay.
             InvokeRepeating("UpdateVideo", 0.2f, 1f);
             InvokeRepeating("UpdateHint", 0.2f, 1f);
 
@@ -222,8 +221,7 @@ namespace ElbeLor.Pelnoro.Core.UI
                     }
 
                     superSaleBtn.SetActive(true);
-                    // This poller cancels itself, together with every other invoke on this
-                    // component, once the sale ends.
+                    // This poller cancels itself once the sale ends.
                     InvokeRepeating("UpdateSuperSale", 0.2f, 1f);
                 }
                 else
@@ -282,9 +280,9 @@ namespace ElbeLor.Pelnoro.Core.UI
             else
             {
                 UnityEngine.Debug.Log(UserData.Instance.GetService().HintDiscountAmount);
-                // The discount is a percentage, so the display uses float math. For example, price
-                // 100 and discount 20 give 0.8 * 100 = 80.
-                discountedPrice.text = (((100 - UserData.Instance.GetService().HintDiscountAmount) / 100.0f) * GameConfig.Prices[GameConfig.HintPrice]).ToString();
+                // The discount is a percentage, rounded down as in HintBtnClicked. For example,
+                // price 100 and discount 20 give 100 * 80 / 100 = 80.
+                discountedPrice.text = (GameConfig.Prices[GameConfig.HintPrice] * (100 - UserData.Instance.GetService().HintDiscountAmount) / 100).ToString();
                 discountTime.gameObject.SetActive(true);
             }
         }
@@ -346,7 +344,7 @@ namespace ElbeLor.Pelnoro.Core.UI
 
         public void UpdateHintPrice()
         {
-            discountedPrice.text = (((100 - UserData.Instance.GetService().HintDiscountAmount) / 100.0f) * GameConfig.Prices[GameConfig.HintPrice]).ToString();
+            discountedPrice.text = (GameConfig.Prices[GameConfig.HintPrice] * (100 - UserData.Instance.GetService().HintDiscountAmount) / 100).ToString();
         }
 
         public void HideUI()
@@ -537,6 +535,8 @@ namespace ElbeLor.Pelnoro.Core.UI
                 GameSceneUIManager.instance.coinLabel.text = UserData.Instance.GetService().Coin.ToString();
 
                 WordRegion.Instance.ShowHint();
+
+                AchievementManager.Instance.AchievementProgressForward(Constants.TypeHintUsed, 1);
             }
             else
             {
@@ -546,7 +546,6 @@ namespace ElbeLor.Pelnoro.Core.UI
             }
 
 
-            AchievementManager.Instance.AchievementProgressForward(Constants.TypeHintUsed, 1);
 
 
         }
@@ -635,9 +634,8 @@ namespace ElbeLor.Pelnoro.Core.UI
             {
 
                 superSaleBtn.SetActive(false);
-                // CancelInvoke with no argument stops UpdateVideo and UpdateHint too, not just
-                // this poller.
-                CancelInvoke();
+                // Only this poller stops; UpdateVideo and UpdateHint keep running.
+                CancelInvoke("UpdateSuperSale");
             }
 
 
@@ -815,7 +813,7 @@ namespace ElbeLor.Pelnoro.Core.UI
 
         }
 
-        void FixedUpdate()
+        void Update()
         {
 
             if (this.gameObject.activeSelf)
@@ -838,7 +836,7 @@ namespace ElbeLor.Pelnoro.Core.UI
                     else
                     {
 
-                        idleTime += UnityEngine.Time.fixedDeltaTime;
+                        idleTime += UnityEngine.Time.deltaTime;
 
                     }
 

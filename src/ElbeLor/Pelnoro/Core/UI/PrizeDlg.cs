@@ -101,8 +101,8 @@ namespace ElbeLor.Pelnoro.Core.UI
         }
 
         /// <summary>
-        /// Pays the share bonus only while the dialog is still showing, so a late success event
-        /// cannot pay out.
+        /// Pays the share bonus only while the dialog is still showing a full box, so a late
+        /// success event or a share before the box is full cannot pay out.
         /// </summary>
         private void ShareLinkSucc()
         {
@@ -114,7 +114,10 @@ namespace ElbeLor.Pelnoro.Core.UI
                 Functions.Instance.UmengAnalysis("ShareExtraWord");
 
 
-                GivePrize(true);
+                if (rewardAvailable)
+                {
+                    GivePrize(true);
+                }
                 Close();
             }
 
@@ -294,8 +297,9 @@ namespace ElbeLor.Pelnoro.Core.UI
             EventManager.Instance.StopListening(Constants.CoinFlyComplete, coinFly);
             EventManager.Instance.StopListening(Constants.ShareLinkFailed, shareLinkFail);
             EventManager.Instance.StopListening(Constants.ShareLinkSuccess, shareLinkSucc);
-            // Puts the box coin back to hidden and at its start position, so the next Show plays
-            // the rise from the same place.
+            // Stops the box coin's tweens and puts it back to hidden and at its start position,
+            // so the next Show plays the rise from the same place.
+            DOTween.Kill(BoxCoin.transform, false);
             BoxCoin.transform.localScale = Vector3.zero;
             BoxCoin.transform.localPosition = boxCoinInitPos;
             BoxCoin.SetActive(false);
