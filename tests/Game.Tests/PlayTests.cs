@@ -140,9 +140,13 @@ public class PlayTests
     [Fact]
     public void TheCoinWordsStarsPayOnlyOnTheHighestLevel()
     {
-        // Level 9's coin word is TWO: its three stars pay 5 coins each as they are uncovered.
+        // Level 9's coin word is TWO: its three stars pay 5 coins each as they are uncovered, the
+        // first by TOW.
         StartAt(9, d => d.Coin = 100);
         Assert.Equal(3, Player.Show("Board").Split("[star]").Length - 1);
+        Player.Swipe("TOW");
+        Player.Wait(3);
+        Assert.Equal(105, Harness.Data.Coin);
         Player.Swipe("TWO");
         Player.Wait(3);
         Assert.Equal(115, Harness.Data.Coin);
