@@ -122,6 +122,24 @@ public class PlayTests
     }
 
     [Fact]
+    public void HintsPassAWordItsCrossingsUncoveredAndTheLastOneClearsTheLevel()
+    {
+        // Level 58: TAR, AIR and RUG uncover RAG without finding it; GRIT is left with G, I and T hidden.
+        StartAt(58, d => d.Coin = 100);
+        foreach (string word in new[] { "TAR", "AIR", "RUG", "GUITAR", "TAG", "GAIT" })
+        {
+            Player.Swipe(word);
+            Player.Wait(1);
+        }
+        for (int i = 0; i < 3; i++)
+        {
+            Player.Call("GameSceneUIManager.HintBtnClicked");
+        }
+        Player.Wait(3);
+        Assert.Equal("Level Clear", Text("GameWinDlg/TitleText"));
+    }
+
+    [Fact]
     public void ShuffleDealsTheLettersToOtherSlots()
     {
         StartAt(7);

@@ -1525,9 +1525,9 @@ namespace ElbeLor.Pelnoro.Core
             {
                 if (GameLogic.Instance.Type == GameLogic.GameType.Normal)
                 {
-                    // Normal mode hints the word with the lowest offset. On a tie, the word met
-                    // first in the dictionary's order is picked.
-                    var first = hintCount.OrderBy(kvp => kvp.Value).First();
+                    // Normal mode hints the word with the lowest offset among those with a letter
+                    // left. On a tie, the word met first in the dictionary's order is picked.
+                    var first = hintCount.Where(kvp => kvp.Value < kvp.Key.Length).OrderBy(kvp => kvp.Value).First();
                     Debug.Log("Hint Word " + first.Key + " Hint Offset " + hintCount[first.Key]);
                     int i = answerInfo[first.Key][hintCount[first.Key]].row;
                     int j = answerInfo[first.Key][hintCount[first.Key]].col;
@@ -1580,7 +1580,7 @@ namespace ElbeLor.Pelnoro.Core
                 SaveHintCount();
                 SaveHints();
 
-                if (filledWords.Count == GameLogic.Instance.LevelData.Answers.Length && IsAllCellFilled())
+                if (IsAllCellFilled())
                 {
                     CheckGameComplete();
                 }
