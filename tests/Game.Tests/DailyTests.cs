@@ -138,6 +138,67 @@ public class DailyTests : IDisposable
         Assert.Equal(coins - GameConfig.Prices[GameConfig.HintPrice], Harness.Data.Coin);
         Assert.NotSame(cell, ButterflyCell);
         AssertButterflyOn(ButterflyCell);
+
+        // A second hint leaves the butterfly on its word's last hidden letter, which GRADE covers:
+        // playing GRADE collects that butterfly once.
+        Player.Call("GameSceneUIManager.HintBtnClicked");
+        Player.Wait(2);
+        Assert.Single(Words[Harness.Data.CurrentButterflyWord], c => !c.letter.activeSelf);
+        Assert.Equal("GRADE", over());
+        butterflies = Harness.Data.ButterflyNum;
+        Play("GRADE");
+        Assert.Equal(butterflies + 1, Harness.Data.ButterflyNum);
+    }
+
+    [Fact]
+    public void ButterflyGoesOnlyToAWordWithAHiddenLetter()
+    {
+        // ARE's letters are all in APE, PAPER and ERA, so playing those uncovers ARE without finding it.
+        File.WriteAllText(today, "{\"BaseLetters\":\"EAPPR\",\"Row\":4,\"Col\":7,\"Answers\":[\"APE\",\"ARE\",\"ERA\",\"PEP\",\"PEAR\",\"PAPER\"],"
+            + "\"ExtraWords\":[],\"WordMap\":\" PEP    E  APEPAPER   R  ERA\",\"CoinWord\":\"\",\"WordCoinNum\":0}");
+        StartAtMenu(d => d.IfDailyTutorialCompleted = true);
+        // The butterfly starts on ARE and goes on at random.
+        UnityEngine.Random.InitState(1);
+        StartDaily();
+        Assert.Equal("ARE", Harness.Data.CurrentButterflyWord);
+        Play("PAPER");
+        Play("APE");
+        Play("ERA");
+        Assert.Equal(2, Harness.Data.ButterflyNum);
+        Assert.False(ButterflyCell.letter.activeSelf);
+        AssertButterflyOn(ButterflyCell);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ButterflyWithNoShownWordToGoToStaysGoneAndHintsGoOn()
+    {
+        // Two word pairs that do not touch: once the butterfly's pair is found it has nowhere to go.
+        File.WriteAllText(today, "{\"BaseLetters\":\"EGDRA\",\"Row\":8,\"Col\":7,\"Answers\":[\"RAG\",\"GEAR\",\"DRAG\",\"AGED\"],"
+            + "\"ExtraWords\":[],\"WordMap\":\"GEAR      A      G          DRAG     G      E      D    \",\"CoinWord\":\"\",\"WordCoinNum\":0}");
+        string save = StartAtMenu(d => d.IfDailyTutorialCompleted = true);
+        StartDaily();
+        string[] words = { "RAG", "GEAR", "DRAG", "AGED" };
+        int b = Array.IndexOf(words, Harness.Data.CurrentButterflyWord);
+        Play(words[b]);
+        Play(words[b ^ 1]);
+        Assert.Equal(2, Harness.Data.ButterflyNum);
+        Assert.Null(Player.Find("Butterfly"));
+        Player.Quit();
+
+        Harness.Start(save);
+        StartDaily();
+        Assert.Null(Player.Find("Butterfly"));
+        Play(words[b ^ 2]);
+        Func<int> shown = () => Words.Values.SelectMany(c => c).Distinct().Count(c => c.letter.activeSelf);
+        int before = shown();
+        Player.Call("GameSceneUIManager.HintBtnClicked");
+        Player.Wait(2);
+        Assert.Equal(before + 1, shown());
+        Play(words[b ^ 3]);
+        Assert.True(Harness.Data.IfDailyCompleted);
+        Assert.Equal(2, Harness.Data.ButterflyNum);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]

@@ -1294,11 +1294,12 @@ namespace ElbeLor.Pelnoro.Core
             if (GameLogic.Instance.Type == GameLogic.GameType.DailyChallenge)
             {
                 // In the daily mode, finding some other word that covers the butterfly's cell also
-                // collects the butterfly. MoveButterfly then picks its next spot.
+                // collects the butterfly, unless its word is now covered too: MoveButterfly collects
+                // it then. MoveButterfly then picks its next spot.
                 if (checkWord != currButterflyWord)
                 {
                     List<Cell> currAnswerInfo = answerInfo[checkWord];
-                    if (currAnswerInfo.Contains(currButterflyCell))
+                    if (currAnswerInfo.Contains(currButterflyCell) && !CheckIfWordFilled(currButterflyWord))
                     {
                         FlyToTop();
                     }
@@ -1523,10 +1524,11 @@ namespace ElbeLor.Pelnoro.Core
 
             if (hintCount.Count > 0)
             {
-                if (GameLogic.Instance.Type == GameLogic.GameType.Normal)
+                if (GameLogic.Instance.Type == GameLogic.GameType.Normal || currButterflyWord == string.Empty)
                 {
-                    // Normal mode hints the word with the lowest offset among those with a letter
-                    // left. On a tie, the word met first in the dictionary's order is picked.
+                    // Normal mode, and the daily once its butterfly is gone, hints the word with the
+                    // lowest offset among those with a letter left. On a tie, the word met first in
+                    // the dictionary's order is picked.
                     var first = hintCount.Where(kvp => kvp.Value < kvp.Key.Length).OrderBy(kvp => kvp.Value).First();
                     Debug.Log("Hint Word " + first.Key + " Hint Offset " + hintCount[first.Key]);
                     int i = answerInfo[first.Key][hintCount[first.Key]].row;
@@ -1710,8 +1712,8 @@ namespace ElbeLor.Pelnoro.Core
         }
 
         /// <summary>
-        /// Prefers unfound words that already show a letter. It returns an empty string when there
-        /// are none.
+        /// Prefers unfound words that already show a letter and still hide one. It returns an empty
+        /// string when there are none.
         /// </summary>
         string FindRandomWordWithAnyBlockFilled()
         {
@@ -1720,7 +1722,7 @@ namespace ElbeLor.Pelnoro.Core
             for (int i = 0; i < GameLogic.Instance.LevelData.Answers.Length; i++)
             {
                 string word = GameLogic.Instance.LevelData.Answers[i];
-                if (!filledWords.Contains(word))
+                if (!filledWords.Contains(word) && !CheckIfWordFilled(word))
                 {
                     for (int j = 0; j < word.Length; j++)
                     {
@@ -1783,6 +1785,10 @@ namespace ElbeLor.Pelnoro.Core
         {
             currButterflyWord = UserData.Instance.GetService().CurrentButterflyWord;
             currButterflyWordIndex = UserData.Instance.GetService().CurrentButterflyWordIndex;
+            if (currButterflyWord == string.Empty)
+            {
+                return;
+            }
 
             if (!UserData.Instance.GetService().IfDailyTutorialCompleted)
             {
@@ -1804,12 +1810,12 @@ namespace ElbeLor.Pelnoro.Core
 
         /// <summary>
         /// If the butterfly's word is covered, the butterfly is collected and moves to a word that
-        /// already shows a letter. If there is none, it is removed. Otherwise it flies to the next
-        /// uncovered letter in its current word.
+        /// already shows a letter and still hides one. If there is none, it is removed for good.
+        /// Otherwise it flies to the next uncovered letter in its current word.
         /// </summary>
         public void MoveButterfly()
         {
-            if (CheckIfWordFilled(currButterflyWord))
+            if (currButterflyWord != string.Empty && CheckIfWordFilled(currButterflyWord))
             {
                 FlyToTop();
                 Debug.Log("Get Next Word");
@@ -1842,6 +1848,7 @@ namespace ElbeLor.Pelnoro.Core
                 if (currButterflyWord == string.Empty)
                 {
                     Destroy(butterFly);
+                    UserData.Instance.GetService().CurrentButterflyWord = currButterflyWord;
                     return;
                 }
             }
