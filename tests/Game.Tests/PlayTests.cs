@@ -123,6 +123,24 @@ public class PlayTests
     }
 
     [Fact]
+    public void HintsPassAWordItsCrossingsUncoveredAndTheLastOneClearsTheLevel()
+    {
+        // Level 58: TAR, AIR and RUG uncover RAG without finding it; GRIT is left with G, I and T hidden.
+        StartAt(58, d => d.Coin = 100);
+        foreach (string word in new[] { "TAR", "AIR", "RUG", "GUITAR", "TAG", "GAIT" })
+        {
+            Player.Swipe(word);
+            Player.Wait(1);
+        }
+        for (int i = 0; i < 3; i++)
+        {
+            Player.Call("GameSceneUIManager.HintBtnClicked");
+        }
+        Player.Wait(3);
+        Assert.Equal("Level Clear", Text("GameWinDlg/TitleText"));
+    }
+
+    [Fact]
     public void ShuffleDealsTheLettersToOtherSlots()
     {
         StartAt(7);
@@ -141,9 +159,13 @@ public class PlayTests
     [Fact]
     public void TheCoinWordsStarsPayOnlyOnTheHighestLevel()
     {
-        // Level 9's coin word is TWO: its three stars pay 5 coins each as they are uncovered.
+        // Level 9's coin word is TWO: its three stars pay 5 coins each as they are uncovered, the
+        // first by TOW.
         StartAt(9, d => d.Coin = 100);
         Assert.Equal(3, Player.Show("Board").Split("[star]").Length - 1);
+        Player.Swipe("TOW");
+        Player.Wait(3);
+        Assert.Equal(105, Harness.Data.Coin);
         Player.Swipe("TWO");
         Player.Wait(3);
         Assert.Equal(115, Harness.Data.Coin);
