@@ -52,7 +52,7 @@ public class DailyWinDlg : Dialog{
 		btnContinue.gameObject.GetComponent<Image>().raycastTarget = false;
 		btnClose.gameObject.GetComponent<Image>().raycastTarget = false;
 
-		Umeng.GA.Bonus((double)GameConfig.Prices[GameConfig.DailyReward], Umeng.GA.BonusSource.Source9);
+		Umeng.GA.Bonus(GameConfig.Prices[GameConfig.DailyReward], Umeng.GA.BonusSource.Source9);
 
 		TopCanvasManager.Instance.ShowRewardCoin(btnContinue.transform.position, ElbeLor.Pelnoro.Core.Functions.Instance.GetCurrentCoinImage().transform.position, 0f, GameConfig.Prices[GameConfig.DailyReward], 3);
 	}

@@ -82,8 +82,8 @@ public class DialogManager : MonoBehaviour {
 		// This needs a GameObject named "UI" in the scene; without one, Find returns null and this
 		// line throws.
 		gameObject.transform.SetParent(GameObject.Find("UI").transform);
-		((Transform)((Component)gameObject.transform).GetComponent<RectTransform>()).localScale = new Vector3(1f, 1f, 1f);
-		((Transform)((Component)gameObject.transform).GetComponent<RectTransform>()).localPosition = new Vector3(0f, 0f, 1f);
+		gameObject.transform.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
+		gameObject.transform.GetComponent<RectTransform>().localPosition = new Vector3(0f, 0f, 1f);
 	}
 	/// <summary>
 	/// Updates the camera.
@@ -93,8 +93,8 @@ public class DialogManager : MonoBehaviour {
 		GetComponent<Canvas>().worldCamera = Camera.main;
 		GetComponent<Canvas>().sortingLayerName = "UI";
 		GetComponent<Canvas>().sortingOrder = UIConfig.DialogSortingOrder;
-		((Transform)GetComponent<RectTransform>()).localScale = new Vector3(1f, 1f, 1f);
-		((Transform)GetComponent<RectTransform>()).localPosition = new Vector3(0f, 0f, 1f);
+		GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
+		GetComponent<RectTransform>().localPosition = new Vector3(0f, 0f, 1f);
 	}
 	/// <summary>
 	/// Creates the dialog.
@@ -108,8 +108,8 @@ public class DialogManager : MonoBehaviour {
 		// missing, Instantiate gets null and throws.
 		GameObject dialog = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("Prefabs/UI/Dialogs/" + name));
 		dialog.transform.SetParent(root.transform);
-		((RectTransform)((Component)dialog.transform).GetComponent("RectTransform")).localScale = new Vector3(1f, 1f, 1f);
-		((RectTransform)((Component)dialog.transform).GetComponent("RectTransform")).localPosition = new Vector3(0f, 0f, -17066.6660f * ((float)Screen.width / (float)Screen.height));
+		((RectTransform)dialog.transform.GetComponent("RectTransform")).localScale = new Vector3(1f, 1f, 1f);
+		((RectTransform)dialog.transform.GetComponent("RectTransform")).localPosition = new Vector3(0f, 0f, -17066.6660f * ((float)Screen.width / (float)Screen.height));
 		// Dictionary.Add throws on a duplicate key, so each dialog name can be created only once.
 		dialogInstances.Add(name, dialog);
 		dialog.SetActive(false);

@@ -176,7 +176,7 @@ public class InitGame : MonoBehaviour
         GameObject audio = Instantiate(Resources.Load<GameObject>("Prefabs/Common/AudioManager"));
         audio.transform.SetParent(MyGameObj);
         yield return null;
-        GameObject sceneTransition = Instantiate(Resources.Load<GameObject>("Prefabs/Common/SceneTransition")) as GameObject;
+        GameObject sceneTransition = Instantiate(Resources.Load<GameObject>("Prefabs/Common/SceneTransition"));
         sceneTransition.transform.SetParent(MyGameObj);
         yield return null;
         GameObject sceneSwitch = Instantiate(Resources.Load<GameObject>("Prefabs/Common/sceneSwitcher"));

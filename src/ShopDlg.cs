@@ -46,7 +46,7 @@ public class ShopDlg : Dialog
         i = 0;
         foreach (Text t in coinPriceTexts)
         {
-            t.text = ShopConfig.CoinPrice[i].ToString();
+            t.text = ShopConfig.CoinPrice[i];
             i++;
         }
     }

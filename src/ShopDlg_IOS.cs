@@ -31,7 +31,7 @@ public class ShopDlg_IOS : Dialog
         i = 0;
         foreach (Text t in coinPriceTexts)
         {
-            t.text = ShopConfig.CoinPrice[i].ToString();
+            t.text = ShopConfig.CoinPrice[i];
             i++;
         }
     }

@@ -60,7 +60,7 @@ namespace ElbeLor.Pelnoro.Core
                 {
                     // Step is increment / 20 in integer division, so about 20 frames. For example,
                     // 50 gives a step of 2 and 25 frames, and 45 gives a step of 2 and 23 frames.
-                    currentNum = currentNum + (int)((increment * 1) / 20); // show plus number needed to add to label
+                    currentNum = currentNum + increment / 20; // show plus number needed to add to label
                 }
                 else
                 {

@@ -238,7 +238,7 @@ namespace ElbeLor.Pelnoro.Core.UI
                     // looked up there and not under roulette.
                     TopCanvasManager.Instance.ShowRewardCoin(roulette.transform.parent.Find((rewardIndex + 1).ToString()).position, ElbeLor.Pelnoro.Core.Functions.Instance.GetCurrentCoinImage().transform.position, 0f, DailySpinConfig.Rewards[rewardIndex]["num"], 3);
 
-                    Umeng.GA.Bonus((double)DailySpinConfig.Rewards[rewardIndex]["num"], Umeng.GA.BonusSource.Source2);
+                    Umeng.GA.Bonus(DailySpinConfig.Rewards[rewardIndex]["num"], Umeng.GA.BonusSource.Source2);
 
                     UserData.Instance.GetService().Spinned = true;
                     UserData.Instance.Save();

@@ -672,7 +672,7 @@ namespace ElbeLor.Pelnoro.Core.UI
                 int answersNum = GameLogic.Instance.LevelData.Answers.Length;
                 // Stages sit at 30%, 50% and 70% of the answers, rounded down. For example, 10
                 // answers give 3, 5 and 7.
-                int requiredButterfly = (int)UnityEngine.Mathf.FloorToInt(answersNum * (0.3f + 0.2f * i));
+                int requiredButterfly = UnityEngine.Mathf.FloorToInt(answersNum * (0.3f + 0.2f * i));
                 requiredBeans[i] = requiredButterfly;
                 butterFlyTexts[i].text = requiredButterfly.ToString();
                 // X is the stage's fraction of a 500-unit bar, so for 3 of 10 answers it is 150. Z
