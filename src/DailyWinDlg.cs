@@ -29,8 +29,8 @@ public class DailyWinDlg : Dialog{
     private void OnEnable()
     {
 		// BtnContinueClicked turns these off. Re-enable them each time the dialog is shown.
-		btnContinue.gameObject.GetComponent<Image>().raycastTarget = true;
-		btnClose.gameObject.GetComponent<Image>().raycastTarget = true;
+		btnContinue.GetComponent<Image>().raycastTarget = true;
+		btnClose.GetComponent<Image>().raycastTarget = true;
 		EventManager.Instance.StartListening(Constants.CoinFlyComplete, this.eventListener);
 	}
 
@@ -49,8 +49,8 @@ public class DailyWinDlg : Dialog{
 
     public void BtnContinueClicked(){
 		// Block both buttons while the coins fly, so the reward cannot be triggered twice.
-		btnContinue.gameObject.GetComponent<Image>().raycastTarget = false;
-		btnClose.gameObject.GetComponent<Image>().raycastTarget = false;
+		btnContinue.GetComponent<Image>().raycastTarget = false;
+		btnClose.GetComponent<Image>().raycastTarget = false;
 
 		Umeng.GA.Bonus(GameConfig.Prices[GameConfig.DailyReward], Umeng.GA.BonusSource.Source9);
 

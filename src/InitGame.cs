@@ -58,7 +58,7 @@ public class InitGame : MonoBehaviour
         ht.Add("easeType", iTween.EaseType.linear);
         ht.Add("loopType", "loop");
 
-        GameObject bgObj = GameObject.Find("LoadingImg").gameObject;
+        GameObject bgObj = GameObject.Find("LoadingImg");
         iTween.RotateBy(bgObj, ht);
 
 

@@ -264,7 +264,7 @@ namespace ElbeLor.Pelnoro.Core
             }
             else
             {
-                return ElbeLor.Pelnoro.Core.UI.GameSceneUIManager.Instance.topCoinImg.gameObject;
+                return ElbeLor.Pelnoro.Core.UI.GameSceneUIManager.Instance.topCoinImg;
             }
         }
 

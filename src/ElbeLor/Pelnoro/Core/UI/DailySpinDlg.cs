@@ -127,7 +127,7 @@ namespace ElbeLor.Pelnoro.Core.UI
                 {
                     rewardText.gameObject.SetActive(true);
                     discountText.gameObject.SetActive(false);
-                    hintRewardTime.gameObject.SetActive(false);
+                    hintRewardTime.SetActive(false);
                     rewardText.text = "x" + DailySpinConfig.Rewards[i]["num"].ToString();
                     roulletReward.GetComponent<Image>().sprite = Resources.Load<Sprite>("Textures/Element2/zhuanpan_jiangli2");
                 }

@@ -101,7 +101,7 @@ namespace ElbeLor.Pelnoro.Core.UI
             // The count is captured first. The loop only reads messageList, so the indices stay
             // valid.
             int messageCount = messageList.Count;
-            TopCanvasManager.Instance.ShowRewardCoin(collectAll.gameObject.transform.position, Functions.Instance.GetCurrentCoinImage().transform.position, 0, 0, 3);
+            TopCanvasManager.Instance.ShowRewardCoin(collectAll.transform.position, Functions.Instance.GetCurrentCoinImage().transform.position, 0, 0, 3);
             Umeng.GA.Bonus(GameConfig.Prices[GameConfig.SendGiftReward] * messageCount, Umeng.GA.BonusSource.Source10);
             for (int i = 0; i < messageCount; i++)
             {

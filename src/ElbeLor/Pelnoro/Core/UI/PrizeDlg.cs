@@ -235,7 +235,7 @@ namespace ElbeLor.Pelnoro.Core.UI
                 // not ignored as unchanged.
                 BoxSpine.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName = string.Empty;
                 BoxSpine.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName = "animation";
-                BoxSpine.gameObject.SetActive(true);
+                BoxSpine.SetActive(true);
 
                 PlayBoxCoinAnime();
 
@@ -254,7 +254,7 @@ namespace ElbeLor.Pelnoro.Core.UI
             {
                 nextBtnLabel.text = "Close";
                 BoxImage.gameObject.SetActive(true);
-                BoxSpine.gameObject.SetActive(false);
+                BoxSpine.SetActive(false);
                 rewardCoinLight.SetActive(false);
             }
 
