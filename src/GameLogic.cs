@@ -105,7 +105,6 @@ public class GameLogic : MonoBehaviour
         }
         else
         {
-            DateTime day = DateTime.Today;
             string dailyLevel = LevelManager.Instance.GetChallengeLevelFileName();
             LoadDailyChallenge(dailyLevel);
         }

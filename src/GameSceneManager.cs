@@ -34,14 +34,9 @@ public class GameSceneManager : MonoBehaviour
 
     public void AdjustScreen()
     {
-        float height = Screen.height;
-        float width = Screen.width;
-        float s = Camera.main.orthographicSize;
-
         // Fixes the visible width at 7.2 world units, twice 3.6, for any aspect ratio. On a
         // 1080x1920 screen the size is 3.6 × 1.777…, about 6.4.
-        float sCopy = 3.6f * (Screen.height * 1.0f / Screen.width);
-        Camera.main.orthographicSize = sCopy;
+        Camera.main.orthographicSize = 3.6f * (Screen.height * 1.0f / Screen.width);
     }
 
     void Update()

@@ -299,11 +299,6 @@ public class InitGame : MonoBehaviour
 
     public void AdjustScreen()
     {
-        float Height = Screen.height;
-        float width = Screen.width;
-
-        float PrevSize = Camera.main.orthographicSize;
-
         // Orthographic size scales with the aspect ratio so the view width stays fixed; for
         // example a 1080x1920 screen gives 3.6 * 1.778 = 6.4.
         Camera.main.orthographicSize = 3.6f * (Screen.height * 1.0f / Screen.width);

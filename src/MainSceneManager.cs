@@ -145,11 +145,6 @@ public class MainSceneManager : MonoBehaviour {
 
     public void AdjustScreen()
     {
-        float Height = UnityEngine.Screen.height;
-        float width = UnityEngine.Screen.width;
-
-        float PrevSize = Camera.main.orthographicSize;
-
         Camera.main.orthographicSize = 3.6f * (UnityEngine.Screen.height * 1.0f / UnityEngine.Screen.width);
     }
 

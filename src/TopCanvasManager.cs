@@ -48,13 +48,9 @@ public class TopCanvasManager : MonoBehaviour {
 	}
 
 	public void AdjustScreen(){
-		float screenHeight = Screen.height;
-		float screenWidth = Screen.width;
-		float origiH = Camera.main.orthographicSize;
 		// Keeps the visible width fixed by deriving height from aspect: a 1080x1920 screen gives
 		// 3.6 * 1.778, about 6.4.
-		float newH = 3.6f * ((Screen.height *1f) / Screen.width);
-		Camera.main.orthographicSize = newH;
+		Camera.main.orthographicSize = 3.6f * ((Screen.height *1f) / Screen.width);
     }
 
 	public void ShowRewardCoin(Vector3 startPos, Vector3 targetPos, float delay, int rewardNum = 0, int coinNum = 3){

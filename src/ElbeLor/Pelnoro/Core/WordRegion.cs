@@ -1227,7 +1227,6 @@ namespace ElbeLor.Pelnoro.Core
             {
                 AudioManager.Instance.PlayAudioEffect("3 times right");
             }
-            int coinCnt = 0;
             // A cell with a star pays out straight away and loses its star.
             foreach (var item in answerInfo[checkWord])
             {
@@ -1266,11 +1265,6 @@ namespace ElbeLor.Pelnoro.Core
                     GameObject.Destroy(starEffect, 3f);
                     iTween.ScaleTo(item.letter, iTween.Hash("speed", 2.8f, "easeType", iTween.EaseType.easeOutBack, "scale", new Vector3(1, 1, this.transform.localScale.z)));
                     item.filled = true;
-
-                    if (item.isCoinLetter)
-                    {
-                        coinCnt += GameConfig.Prices[GameConfig.LetterCoin];
-                    }
                 }
             }
 

@@ -657,8 +657,6 @@ namespace ElbeLor.Pelnoro.Core.UI
     #region Progress Bar
         public void InitProgressBar()
         {
-            int currBeans = UserData.Instance.GetService().ButterflyNum;
-            int beanNum = WordRegion.Instance.beanNum;
             // Arrays assigned in the Inspector are replaced here by three stages found by name
             // under the bar.
             requiredBeans = new int[3];
