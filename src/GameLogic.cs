@@ -124,7 +124,6 @@ public class GameLogic : MonoBehaviour
         UserData.Instance.GetService().Level = GameConfig.TotalLevel + 1;
         UserData.Instance.GetService().Chapter = GameConfig.TotalChapter;
 
-        UserData.Instance.GetService().CurrentChapter = 1;
         UserData.Instance.GetService().AllLevelPassed = true;
         UserData.Instance.Save();
         DialogManager.Instance.ShowDialog("MoreComingDlg");
@@ -374,7 +373,7 @@ public class GameLogic : MonoBehaviour
         // Clears any repeating DisplayFireworks set up with Invoke. Fireworks already scheduled
         // through Timer are held off by the fireworksRoot.activeSelf check instead.
         CancelInvoke("DisplayFireworks");
-        TopCanvasManager.Instance.fireworksRoot.SetActive(false); ;
+        TopCanvasManager.Instance.fireworksRoot.SetActive(false);
         // Destroyed objects stay in fireworksList. Each later call destroys them again, and the
         // list keeps growing.
         foreach (GameObject firworks in fireworksList)

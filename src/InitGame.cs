@@ -38,7 +38,6 @@ public class InitGame : MonoBehaviour
         SdkManager.InitSDK();
         UserData.Instance.Load();
 
-        Input.multiTouchEnabled = false;
         LogManager.Debug(LogTags.GENERAL, "***********   Game Init   ************");
         //INITIALIZE SOME BASIC VARIABLES AND SETTINGS
         Input.multiTouchEnabled = false;

@@ -55,9 +55,6 @@ namespace ElbeLor.Pelnoro.Core
 				if (userData.SentFriends == null) {
 					userData.SentFriends = new List<string> ();
 				}
-				if (userData.SentFriends == null) {
-					userData.SentFriends = new List<string> ();
-				}
 				if (userData.FinishedAchievements == null) {
 					userData.FinishedAchievements = new List<string> ();
 				}

@@ -441,11 +441,6 @@ namespace ElbeLor.Pelnoro.Core
                     filledWords = new List<string>(UserData.Instance.GetService().FilledWords);
                 }
 
-                if (UserData.Instance.GetService().FilledWords != null)
-                {
-                    filledWords = new List<string>(UserData.Instance.GetService().FilledWords);
-                }
-
                 if (UserData.Instance.GetService().FoundExtraWords != null)
                 {
                     foundExtraWords = new List<string>(UserData.Instance.GetService().FoundExtraWords);
@@ -561,11 +556,6 @@ namespace ElbeLor.Pelnoro.Core
                 else
                 {
                     UserData.Instance.GetService().DailyFillWordMap = new bool[cellRow * cellCol];
-                }
-
-                if (UserData.Instance.GetService().DailyFilledWords != null)
-                {
-                    filledWords = new List<string>(UserData.Instance.GetService().DailyFilledWords);
                 }
 
                 if (UserData.Instance.GetService().DailyFilledWords != null)
