@@ -253,9 +253,9 @@ public class GameLogic : MonoBehaviour
     public void DisplayFireworks()
     {
         // The random delay spreads out bursts when this is called several times in a row.
-        float newPos = UnityEngine.Random.Range(0.3f, 0.9f);
+        float delay = UnityEngine.Random.Range(0.3f, 0.9f);
         TopCanvasManager.Instance.fireworksRoot.SetActive(true);
-        Timer.Schedule(this, newPos, () =>
+        Timer.Schedule(this, delay, () =>
         {
             // StopFireworks may have run during the delay. An inactive root means the burst is
             // dropped.
@@ -495,7 +495,7 @@ public class GameLogic : MonoBehaviour
             UserData.Instance.GetService().Level != GameConfig.StartLevels[GameConfig.SuperSaleStartLevel] &&
             UserData.Instance.GetService().RewardVideoTutorialFinished == false && ElbeLorAdManager.Instance.IsRewardVideoLoaded())
             {
-                GameObject rewardvideootTutorial = Instantiate(Resources.Load<GameObject>("Prefabs/UI/Tutorials/TutorialRewardVideo"));
+                GameObject rewardVideoTutorial = Instantiate(Resources.Load<GameObject>("Prefabs/UI/Tutorials/TutorialRewardVideo"));
                 UserData.Instance.GetService().RewardVideoTutorialFinished = true;
         }
        

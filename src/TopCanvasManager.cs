@@ -181,7 +181,7 @@ public class TopCanvasManager : MonoBehaviour {
 	IEnumerator PlayFoundWordAnime(GameObject wordTip){
 		bool played = false;
 		float t = 0F ;
-		float a = 0f;
+		float fadeSpeed = 0f;
 		yield return new WaitForSeconds (0.4f);
 		while (played == false) {
 			if (wordTip.GetComponent<Image> ().color.a <= 0) {
@@ -191,8 +191,8 @@ public class TopCanvasManager : MonoBehaviour {
 			wordTip.GetComponent<Image> ().color = Color.Lerp (new Color (wordTip.GetComponent<Image> ().color.r, wordTip.GetComponent<Image> ().color.g, wordTip.GetComponent<Image> ().color.b, 1f), new Color (wordTip.GetComponent<Image> ().color.r, wordTip.GetComponent<Image> ().color.g, wordTip.GetComponent<Image> ().color.b, 0f), t);
 			wordTip.GetComponentInChildren<Text> ().color = Color.Lerp (new Color (wordTip.GetComponentInChildren<Text> ().color.r, wordTip.GetComponentInChildren<Text> ().color.g, wordTip.GetComponentInChildren<Text> ().color.b, 1f), new Color (wordTip.GetComponentInChildren<Text> ().color.r, wordTip.GetComponentInChildren<Text> ().color.g, wordTip.GetComponentInChildren<Text> ().color.b, 0f), t);
 			yield return new WaitForFixedUpdate();
-			a = a + 0.1f;
-			t += Time.fixedDeltaTime * a;
+			fadeSpeed = fadeSpeed + 0.1f;
+			t += Time.fixedDeltaTime * fadeSpeed;
 		}
 	}
 

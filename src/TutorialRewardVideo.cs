@@ -28,12 +28,12 @@ public class TutorialRewardVideo : MonoBehaviour
 
         // Local positions are copied, so the overlay and the button's parent must share a
         // coordinate space.
-        var playPanelPos = GameSceneUIManager.Instance.rewardVideoBtn.transform.localPosition;
-        Mask.transform.localPosition = playPanelPos;
-        BtnRewardVideo.transform.localPosition = playPanelPos;
+        var rewardVideoBtnPos = GameSceneUIManager.Instance.rewardVideoBtn.transform.localPosition;
+        Mask.transform.localPosition = rewardVideoBtnPos;
+        BtnRewardVideo.transform.localPosition = rewardVideoBtnPos;
         // Only y follows the button; x is left to the yoyo tween, which swings it to 190 and back
         // every 0.6 seconds forever.
-        Arrow.transform.localPosition = new Vector3(Arrow.transform.localPosition.x, playPanelPos.y);
+        Arrow.transform.localPosition = new Vector3(Arrow.transform.localPosition.x, rewardVideoBtnPos.y);
         BtnRewardVideo.SetActive(true);
         Arrow.SetActive(true);
         Arrow.transform.DOLocalMoveX(190, 0.6f).SetLoops(-1, LoopType.Yoyo);

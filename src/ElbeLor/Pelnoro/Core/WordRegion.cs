@@ -684,19 +684,19 @@ namespace ElbeLor.Pelnoro.Core
                         if (x > 0 && GameLogic.Instance.LevelData.WordMap[y * GameLogic.Instance.LevelData.Col + x - 1] == ' ' || x == 0)
                         {
                             var answerCells = new List<Cell>();
-                            int wordLength = x + 1;
+                            int col = x + 1;
                             string word = GameLogic.Instance.LevelData.WordMap[y * GameLogic.Instance.LevelData.Col + x].ToString();
                             answerCells.Add(cellTable[y, x]);
 
-                            if (wordLength < GameLogic.Instance.LevelData.Col)
+                            if (col < GameLogic.Instance.LevelData.Col)
                             {
-                                wordLength = x + 1;
-                                for (; wordLength < GameLogic.Instance.LevelData.Col; wordLength++)
+                                col = x + 1;
+                                for (; col < GameLogic.Instance.LevelData.Col; col++)
                                 {
-                                    if (GameLogic.Instance.LevelData.WordMap[y * GameLogic.Instance.LevelData.Col + wordLength] != ' ')
+                                    if (GameLogic.Instance.LevelData.WordMap[y * GameLogic.Instance.LevelData.Col + col] != ' ')
                                     {
-                                        word += GameLogic.Instance.LevelData.WordMap[y * GameLogic.Instance.LevelData.Col + wordLength];
-                                        answerCells.Add(cellTable[y, wordLength]);
+                                        word += GameLogic.Instance.LevelData.WordMap[y * GameLogic.Instance.LevelData.Col + col];
+                                        answerCells.Add(cellTable[y, col]);
                                     }
                                     else
                                     {
@@ -726,18 +726,18 @@ namespace ElbeLor.Pelnoro.Core
                         {
                             var answerCells = new List<Cell>();
                             answerCells.Add(cellTable[y, x]);
-                            int wordLength = y + 1;
+                            int row = y + 1;
                             string word = GameLogic.Instance.LevelData.WordMap[y * GameLogic.Instance.LevelData.Col + x].ToString();
 
-                            if (wordLength < GameLogic.Instance.LevelData.Row)
+                            if (row < GameLogic.Instance.LevelData.Row)
                             {
-                                wordLength = y + 1;
-                                for (; wordLength < GameLogic.Instance.LevelData.Row; wordLength++)
+                                row = y + 1;
+                                for (; row < GameLogic.Instance.LevelData.Row; row++)
                                 {
-                                    if (GameLogic.Instance.LevelData.WordMap[wordLength * GameLogic.Instance.LevelData.Col + x] != ' ')
+                                    if (GameLogic.Instance.LevelData.WordMap[row * GameLogic.Instance.LevelData.Col + x] != ' ')
                                     {
-                                        word += GameLogic.Instance.LevelData.WordMap[wordLength * GameLogic.Instance.LevelData.Col + x];
-                                        answerCells.Add(cellTable[wordLength, x]);
+                                        word += GameLogic.Instance.LevelData.WordMap[row * GameLogic.Instance.LevelData.Col + x];
+                                        answerCells.Add(cellTable[row, x]);
                                     }
                                     else
                                     {
@@ -1342,8 +1342,8 @@ namespace ElbeLor.Pelnoro.Core
             float v_height = word.Length * cellSize;
             // On screens no taller than 16:9, the length is scaled by (width/height)/0.5625, which
             // is 1 at exactly 16:9. Example: a 4:3 screen gives 0.75/0.5625, about 1.33.
-            float _Width = (float)Screen.height / (float)Screen.width;
-            if (_Width <= 16f / 9f)
+            float heightToWidth = (float)Screen.height / (float)Screen.width;
+            if (heightToWidth <= 16f / 9f)
             {
                 v_height = v_height / 0.5625f * ((float)Screen.width / (float)Screen.height);
                 v_width = v_width / 0.5625f * ((float)Screen.width / (float)Screen.height);

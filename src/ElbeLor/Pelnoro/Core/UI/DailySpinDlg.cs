@@ -167,15 +167,15 @@ namespace ElbeLor.Pelnoro.Core.UI
                 // Below level 50, only coin rewards can be won.
                 if (UserData.Instance.GetService().Level < 50)
                 {
-                    List<Dictionary<string, int>> temp = new List<Dictionary<string, int>>();
+                    List<Dictionary<string, int>> eligibleRewards = new List<Dictionary<string, int>>();
                     for (int i = 0; i < DailySpinConfig.Rewards.Length; i++)
                     {
                         if (DailySpinConfig.Rewards[i]["type"] == DailySpinConfig.SpinRewardCoin)
                         {
-                            temp.Add(DailySpinConfig.Rewards[i]);
+                            eligibleRewards.Add(DailySpinConfig.Rewards[i]);
                         }
                     }
-                    Rewards = temp.ToArray();
+                    Rewards = eligibleRewards.ToArray();
                 }
                 else
                 {
@@ -184,15 +184,15 @@ namespace ElbeLor.Pelnoro.Core.UI
                     if (UserData.Instance.GetService().HintDiscountAmount != 0)
                     {
                         Debug.Log("Current discount is: " + UserData.Instance.GetService().HintDiscountAmount);
-                        List<Dictionary<string, int>> temp = new List<Dictionary<string, int>>();
+                        List<Dictionary<string, int>> eligibleRewards = new List<Dictionary<string, int>>();
                         for (int i = 0; i < DailySpinConfig.Rewards.Length; i++)
                         {
                             if (((DailySpinConfig.Rewards[i]["type"] == DailySpinConfig.SpinRewardHintDiscount) & (DailySpinConfig.Rewards[i]["num"] == UserData.Instance.GetService().HintDiscountAmount)) | (DailySpinConfig.Rewards[i]["type"] == DailySpinConfig.SpinRewardCoin))
                             {
-                                temp.Add(DailySpinConfig.Rewards[i]);
+                                eligibleRewards.Add(DailySpinConfig.Rewards[i]);
                             }
                         }
-                        Rewards = temp.ToArray();
+                        Rewards = eligibleRewards.ToArray();
                     }
                     else
                     {

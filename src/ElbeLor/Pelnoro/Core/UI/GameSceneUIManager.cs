@@ -639,9 +639,9 @@ namespace ElbeLor.Pelnoro.Core.UI
             }
 
 
-            System.DateTime superSaleStateTime = new System.DateTime(UserData.Instance.GetService().SaleStartTimeStamp);
+            System.DateTime saleStartTime = new System.DateTime(UserData.Instance.GetService().SaleStartTimeStamp);
             // SuperSaleTime is in seconds and is added to the stored start tick count.
-            long timeSpan = (superSaleStateTime.AddSeconds(SuperSaleConfig.SuperSaleTime).Ticks - (System.DateTime.Now.Ticks)); 
+            long timeSpan = (saleStartTime.AddSeconds(SuperSaleConfig.SuperSaleTime).Ticks - (System.DateTime.Now.Ticks)); 
             if (timeSpan > 0)
             {
                 System.DateTime dateTime = new System.DateTime(timeSpan);
@@ -889,10 +889,10 @@ namespace ElbeLor.Pelnoro.Core.UI
                 {
                     GameSceneUIManager.Instance.prizeBtn.SetActive(true);
 
-                    int iter = UserData.Instance.GetService().ExtraWordLevel;
+                    int extraWordLevel = UserData.Instance.GetService().ExtraWordLevel;
                     // Reaching the word count required for the current extra-word tier lights up
                     // the prize and starts its animation.
-                    if (UserData.Instance.GetService().LevelExtraWordFound >= ExtraWordConfig.GetRequiredWord(iter))
+                    if (UserData.Instance.GetService().LevelExtraWordFound >= ExtraWordConfig.GetRequiredWord(extraWordLevel))
                     {
                         availableLight.SetActive(true);
                         DisplayPrizeAnim();

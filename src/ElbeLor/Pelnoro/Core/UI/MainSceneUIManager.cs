@@ -131,10 +131,10 @@ namespace ElbeLor.Pelnoro.Core.UI
                 CancelInvoke();
             }
             // update remaining time
-            DateTime st = new DateTime(UserData.Instance.GetService().SaleStartTimeStamp);
+            DateTime saleStartTime = new DateTime(UserData.Instance.GetService().SaleStartTimeStamp);
             // Sale end minus now, in ticks. A sale started 100 s ago with a 3600 s length leaves
             // 3500 s, shown as 00:58:20.
-            long diff = st.AddSeconds(SuperSaleConfig.SuperSaleTime).Ticks - DateTime.Now.Ticks;
+            long diff = saleStartTime.AddSeconds(SuperSaleConfig.SuperSaleTime).Ticks - DateTime.Now.Ticks;
             if (diff > 0)
             {
                 // The remaining span is read as a DateTime so Hour/Minute/Second format it; whole

@@ -38,15 +38,15 @@ namespace ElbeLor.Pelnoro.Core.UI
         {
             Debug.Log("show RewardUpdateDlg");
             base.Show();
-            string tmpText1 = string.Empty;
+            string joinedText = string.Empty;
             // Pieces separated by '/' are joined with nothing in between, so "a/b" shows as "ab".
-            string[] tmpText2 = GlobalVariables.updateText.Split('/');
-            foreach (string s in tmpText2)
+            string[] sentences = GlobalVariables.updateText.Split('/');
+            foreach (string s in sentences)
             {
                 Debug.Log("sentence " + s);
-                tmpText1 += s;
+                joinedText += s;
             }
-            updateText.text = tmpText1;
+            updateText.text = joinedText;
         }
 
         /// <summary>

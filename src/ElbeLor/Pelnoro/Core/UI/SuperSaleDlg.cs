@@ -69,10 +69,10 @@ namespace ElbeLor.Pelnoro.Core.UI
             SuperSaleManager.UpdateSuperSale();
             if (SuperSaleManager.IsShowSuperSale())
             {
-                DateTime startTimeSpan = new DateTime(UserData.Instance.GetService().SaleStartTimeStamp);
+                DateTime saleStartTime = new DateTime(UserData.Instance.GetService().SaleStartTimeStamp);
                 // The time left is the start time plus the sale length minus now; if it is zero or
                 // below, the text is left as it was.
-                long ticks = startTimeSpan.AddSeconds(SuperSaleConfig.SuperSaleTime).Ticks - DateTime.Now.Ticks;
+                long ticks = saleStartTime.AddSeconds(SuperSaleConfig.SuperSaleTime).Ticks - DateTime.Now.Ticks;
                 if(ticks>0)
                 {
                     // Treating the remaining ticks as a date only holds below 24 hours, since days
